@@ -1,5 +1,4 @@
 using VallaTro.Enums;
-using VallaTro.Helpers;
 using VallaTro.Models.NTrip;
 using VallaTro.Services.Nmea;
 using GalaSoft.MvvmLight.Ioc;
@@ -28,7 +27,7 @@ namespace VallaTro.Services
     public class NtripClient : IDisposable
     {
         private readonly DataProvider          _data;
-        private readonly NmeaParser            _nmeaParser;
+        private readonly Nmea.NmeaParser       _nmeaParser;
         private readonly BluetoothService      _bluetoothService;
         private readonly UsbService            _usbService;
         private readonly StateService          _stateService;
@@ -58,7 +57,7 @@ namespace VallaTro.Services
 
         public NtripClient(
             DataProvider data,
-            NmeaParser nmeaParser, 
+            Nmea.NmeaParser nmeaParser, 
             BluetoothService bluetoothService, 
             UsbService usbService,
             StateService stateService)

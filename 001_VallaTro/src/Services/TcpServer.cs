@@ -11,4 +11,11 @@ namespace VallaTro.Services
     /// Callback carrying the server and the exception it raised.
     /// </summary>
     public delegate void tcpServerError(TcpServer server, Exception e);
+
+    /// <summary>
+    /// The TCP server the delegates above report on; only they name it.
+    /// </summary>
+    public class TcpServer
+    {
+    }
 }

@@ -39,7 +39,7 @@ namespace VallaTro.ViewModels
             SimpleIoc.Default.Register<ComPortService>();
             SimpleIoc.Default.Register<Services.Nmea.NmeaParser>();
             SimpleIoc.Default.Register<SettingsProvider>();
-            SimpleIoc.Default.Register<Settings>();
+            SimpleIoc.Default.Register<Settings>(() => ServiceLocator.Current.GetInstance<SettingsProvider>().Read());
             SimpleIoc.Default.Register<AlarmSettings>();
             SimpleIoc.Default.Register<PipeService>();
             SimpleIoc.Default.Register<NtripClient>();

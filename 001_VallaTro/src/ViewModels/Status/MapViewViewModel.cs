@@ -4,7 +4,6 @@ using VallaTro.Models;
 using VallaTro.Services;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Maps.MapControl.WPF;
 
 namespace VallaTro.ViewModels.Status
 {

@@ -1,0 +1,9 @@
+namespace VallaTro.Enums
+{
+    /// <summary>
+    /// Saved altitude reference.
+    /// </summary>
+    public enum AltitudeReferenceType
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace VallaTro.Enums
+{
+    /// <summary>
+    /// Saved altitude unit.
+    /// </summary>
+    public enum AltitudeUnits
+    {
+    }
+}

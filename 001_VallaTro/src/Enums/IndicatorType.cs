@@ -1,0 +1,10 @@
+namespace VallaTro.Enums
+{
+    /// <summary>
+    /// Activity indicators that blink on the main window.
+    /// </summary>
+    public enum IndicatorType
+    {
+        Tx
+    }
+}

@@ -1,0 +1,11 @@
+namespace VallaTro.Enums.Nmea
+{
+    /// <summary>
+    /// Whether sentences are arriving from the receiver.
+    /// </summary>
+    public enum NMEAReceiverStatus
+    {
+        Receiving,
+        NotReceiving
+    }
+}

@@ -1,0 +1,11 @@
+namespace VallaTro.Enums
+{
+    /// <summary>
+    /// Link over which the receiver is reached.
+    /// </summary>
+    public enum ReceiverConnectionType
+    {
+        Bluetooth,
+        USB
+    }
+}

@@ -1,0 +1,13 @@
+namespace VallaTro.Enums
+{
+    /// <summary>
+    /// Units the alarm limits are shown in.
+    /// </summary>
+    public enum UnitType
+    {
+        Meters,
+        Centimeters,
+        Feet,
+        Inches
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using GalaSoft.MvvmLight.Views;
+
+namespace VallaTro.Services
+{
+    /// <summary>
+    /// Keeps the history of page keys; the main window shows the page of CurrentPageKey whenever
+    /// Navigated is raised.
+    /// </summary>
+    public class NavigationService : INavigationService
+    {
+        private readonly Stack<string> _history = new Stack<string>();
+
+        public event EventHandler Navigated;
+
+        public string CurrentPageKey => _history.Count > 0 ? _history.Peek() : null;
+
+        public object Parameter { get; private set; }
+
+        /// <summary>
+        /// Stays on the first page when there is nothing to go back to.
+        /// </summary>
+        public void GoBack()
+        {
+            if (_history.Count < 2)
+                return;
+            _history.Pop();
+            Parameter = null;
+            Navigated?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void NavigateTo(string pageKey)
+        {
+            NavigateTo(pageKey, null);
+        }
+
+        public void NavigateTo(string pageKey, object parameter)
+        {
+            _history.Push(pageKey);
+            Parameter = parameter;
+            Navigated?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}
