@@ -242,7 +242,7 @@ namespace Briraria.Orthometric
 			double i_lon = lonMin + lonDelta * (double)i_col;
 			if (Math.Abs(xlat - i_lat) <= 0.0001 && Math.Abs(xlon - i_lon) <= 0.0001)
 			{
-				double num = 0.0;
+				float num = 0.0f;
 				int offset = 44 + 4 * (i_row * lonNum + i_col);
 				using (BinaryReader bin = this.GetBinaryReader(offset, SeekOrigin.Begin))
 				{

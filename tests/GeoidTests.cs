@@ -1,0 +1,66 @@
+using System.IO;
+using Briraria.Orthometric;
+using ChannelControl.ViewModel;
+using Xunit;
+
+namespace VallaTro.Tests
+{
+    public class GeoidTests
+    {
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void GridIsReadOnANodeBilinearNearTheEdgeAndBySplineInside(bool swapped)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "grid-" + swapped + ".bin");
+            GridFile.Write(path, swapped);
+            var grid = new DatFile(path);
+
+            Assert.Equal(GridFile.Height(42, 252), grid.Interg(42, 252), 3);
+            Assert.Equal(GridFile.Height(40.25, 250.25), grid.Interg(40.25, 250.25), 3);
+            Assert.Equal(GridFile.Height(42.2, 252.3), grid.Interg(42.2, 252.3), 3);
+            Assert.Equal(GridFile.Height(41.2, 251.3), grid.Interg(41.2, 251.3), 3);
+        }
+
+        [Fact]
+        public void DatasetReadsFreeFormatRecordsAndMarksABadOne()
+        {
+            Dataset ff1 = Dataset.ReadRecord("STATION ONE".PadRight(40) + "38 30 36 077 15 00", Format.FF1);
+            Assert.Equal("STATION ONE", ff1.Text.Trim());
+            Assert.Equal(38.51, ff1.Lat, 6);
+            Assert.Equal(77.25, ff1.Lon, 6);
+
+            Dataset ff2 = Dataset.ReadRecord("-14.5     170.25".PadRight(32) + "SAMOA", Format.FF2);
+            Assert.Equal("SAMOA", ff2.Text);
+            Assert.Equal(-14.5, ff2.Lat, 6);
+            Assert.Equal(170.25, ff2.Lon, 6);
+
+            Dataset bad = Dataset.ReadRecord("NO POSITION".PadRight(40) + "45", Format.FF1);
+            Assert.Equal(-999, bad.Lat);
+            Assert.Equal(-999, bad.Lon);
+        }
+
+        [Fact]
+        public void AnglesAreParsedAndFormatted()
+        {
+            Assert.Equal("0123000.00000", Utilities.DD2DMS(12.5));
+            Assert.Equal(38 + 12 / 60.0 + 34.5 / 3600, Utilities.DMS2DD("N381234.5"), 9);
+            Assert.Equal(107 + 42 / 60.0, Utilities.DMS2DD("W1074200.0"), 9);
+            Assert.Equal(38.51, Utilities.Card2Value("38 30 36", 1), 5);
+            Assert.Equal(282.5, Utilities.Card2Value("-77 30", 2), 5);
+            Assert.Equal(-999, Utilities.Card2Value("95", 1));
+            Assert.Equal(-999, Utilities.Card2Value("1 2 3 4", 1));
+        }
+
+        [Fact]
+        public void ChannelLevelIsClearedWhenNoSatelliteIsCounted()
+        {
+            var channel = new SnrChannelViewModel();
+            channel.UpdateChannel("B", "7");
+            Assert.Equal("B", channel.ChannelLevel);
+            channel.UpdateChannel("A", "0");
+            Assert.Equal("", channel.ChannelLevel);
+            Assert.Equal("0", channel.ChannelSats);
+        }
+    }
+}
