@@ -17,6 +17,11 @@ namespace VallaTro.Tests
         public static ViewModelLocator Instance => instance.Value;
 
         /// <summary>
+        /// The locator's registered instance of a service.
+        /// </summary>
+        public static T Get<T>() => instance.Value == null ? default(T) : CommonServiceLocator.ServiceLocator.Current.GetInstance<T>();
+
+        /// <summary>
         /// Waits up to ten seconds for the condition.
         /// </summary>
         public static bool WaitFor(Func<bool> condition, int milliseconds = 10000)

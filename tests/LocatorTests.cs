@@ -3,7 +3,6 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using CommonServiceLocator;
 using NmeaParser.Nmea;
 using NmeaParser.Nmea.Gps;
 using VallaTro.Enums;
@@ -159,7 +158,7 @@ namespace VallaTro.Tests
                 Assert.Equal("Download", about.DownloadButtonText);
 
                 served = "not a version";
-                Assert.Null(ServiceLocator.Current.GetInstance<UpdatingService>().GetLastVersionAsync().Result);
+                Assert.Null(Locator.Get<UpdatingService>().GetLastVersionAsync().Result);
                 about.InitializeCommand.Execute(null);
                 Thread.Sleep(1000);
                 Assert.Equal("Visible", about.DownloadButtonVisibility);

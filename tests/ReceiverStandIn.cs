@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using CommonServiceLocator;
 using VallaTro.Enums;
 using VallaTro.Models.Usb;
 using VallaTro.Services;
@@ -68,9 +67,9 @@ namespace VallaTro.Tests
             }
         }
 
-        public static DataProvider Data => ServiceLocator.Current.GetInstance<DataProvider>();
+        public static DataProvider Data => Locator.Get<DataProvider>();
 
-        public static StateService State => ServiceLocator.Current.GetInstance<StateService>();
+        public static StateService State => Locator.Get<StateService>();
 
         private void Read()
         {
