@@ -20,7 +20,7 @@ namespace VallaTro.Tests
         private readonly Process _socat;
         private readonly FileStream _input;
         private readonly FileStream _output;
-        private readonly StringBuilder _received = new StringBuilder();
+        private readonly MemoryStream _received = new MemoryStream();
 
         public ReceiverStandIn()
         {
@@ -37,10 +37,12 @@ namespace VallaTro.Tests
 
         public string AppPort { get; }
 
-        public string Received
+        public byte[] ReceivedBytes
         {
-            get { lock (_received) return _received.ToString(); }
+            get { lock (_received) return _received.ToArray(); }
         }
+
+        public string Received => Encoding.ASCII.GetString(ReceivedBytes);
 
         /// <summary>
         /// Connects the program's main window to this receiver over USB.
@@ -79,7 +81,7 @@ namespace VallaTro.Tests
                 int count;
                 while ((count = _input.Read(buffer, 0, buffer.Length)) > 0)
                     lock (_received)
-                        _received.Append(Encoding.ASCII.GetString(buffer, 0, count));
+                        _received.Write(buffer, 0, count);
             }
             catch (IOException)
             {

@@ -389,7 +389,10 @@ namespace VallaTro.Services
             {
                 if (!_socket.Connected)
                 {
-                    var result = _socket.BeginConnect(broadcaster, null, null);
+                    // The host is resolved to its IPv4 address first: Mono does not report a
+                    // socket connected through a DnsEndPoint as Connected until EndConnect.
+                    var address = Array.Find(Dns.GetHostAddresses(broadcaster.Host), a => a.AddressFamily == AddressFamily.InterNetwork);
+                    var result = _socket.BeginConnect(new IPEndPoint(address, broadcaster.Port), null, null);
 
                     // The return value of WaitOne is ignored. Socket.Connected decides whether the
                     // connection succeeded.

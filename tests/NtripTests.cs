@@ -1,0 +1,109 @@
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using NtripCaster;
+using VallaTro.Enums;
+using VallaTro.ViewModels;
+using Xunit;
+
+namespace VallaTro.Tests
+{
+    /// <summary>
+    /// The differential page against the caster stand-in, the receiver stand-in connected.
+    /// </summary>
+    public class NtripTests
+    {
+        private static readonly byte[] Corrections = Enumerable.Range(0, 200).Select(i => (byte)(0xD3 ^ i)).ToArray();
+
+        private static DifferentialViewModel Page(Caster caster, string password = "secret", string mountpoint = "MOUNT1")
+        {
+            DifferentialViewModel page = Locator.Instance.Differential;
+            page.ProtocolType = NtripProtocolType.HTTP;
+            page.Host = "127.0.0.1";
+            page.Port = caster?.Port ?? FreePort();
+            page.Username = "user";
+            page.Password = password;
+            page.SelectedMountpoint = new Models.NTrip.Mountpoint { MountPointName = mountpoint };
+            page.IsStaticGga = false;
+            page.StateService.NTripNotification = null;
+            return page;
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        [Fact]
+        public async Task MountpointListIsReadFromTheCaster()
+        {
+            using (var caster = new Caster(0, "MOUNT1", "user", "secret", Corrections))
+            {
+                DifferentialViewModel page = Page(caster);
+                await page.LoadMountpoints();
+                Assert.Equal("MOUNT1", page.Mountpoints.Single().MountPointName);
+                Assert.Equal(57.70, page.Mountpoints.Single().Latitude);
+            }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task CorrectionsReachTheReceiverUnchangedWhileGgaGoesBack(bool staticGga)
+        {
+            using (var receiver = new ReceiverStandIn())
+            using (var caster = new Caster(0, "MOUNT1", "user", "secret", Corrections))
+            {
+                await receiver.Connect();
+                receiver.Send("GPGGA,101500.00,4712.00000,N,01130.00000,E,4,08,0.9,500.0,M,47.0,M,2.0,0001");
+                Assert.True(Locator.WaitFor(() => ReceiverStandIn.Data.GgaLine != null && ReceiverStandIn.Data.GgaLine.Contains("101500")));
+                DifferentialViewModel page = Page(caster);
+                page.IsStaticGga = staticGga;
+                page.StaticLatitude = 59.5;
+                page.StaticLongitude = -17.25;
+
+                await page.Start();
+                Assert.Equal(NTripServiceStatus.Enabled, page.StateService.NTripServiceStatus);
+                Assert.True(Locator.WaitFor(() => receiver.ReceivedBytes.Length >= Corrections.Length));
+                Assert.Equal(Corrections, receiver.ReceivedBytes);
+                string gga = caster.GgaLines.First();
+                if (staticGga)
+                    Assert.Matches(@"^\$GPGGA,\d{6}\.00,5930\.00000,N,01715\.00000,W,1,12,1\.0,0\.0,M,0\.0,M,,\*[0-9A-F]{2}$", gga);
+                else
+                    Assert.Equal(ReceiverStandIn.Data.GgaLine, gga);
+
+                page.StopCommand.Execute(null);
+                Assert.Equal(NTripNotification.NtripDisabled, page.StateService.NTripNotification);
+                Assert.Equal(NTripServiceStatus.Disabled, page.StateService.NTripServiceStatus);
+            }
+        }
+
+        [Fact]
+        public async Task WrongPasswordUnknownMountpointAndNoCasterAreReported()
+        {
+            using (var receiver = new ReceiverStandIn())
+            using (var caster = new Caster(0, "MOUNT1", "user", "secret", Corrections))
+            {
+                await receiver.Connect();
+                receiver.Send("GPGGA,101500.00,4712.00000,N,01130.00000,E,4,08,0.9,500.0,M,47.0,M,2.0,0001");
+                DifferentialViewModel page = Page(caster, password: "wrong");
+                await page.Start();
+                Assert.True(Locator.WaitFor(() => page.StateService.NTripNotification == NTripNotification.AuthError));
+
+                page = Page(caster, mountpoint: "NOWHERE");
+                await page.Start();
+                Assert.True(Locator.WaitFor(() => page.StateService.NTripNotification == NTripNotification.ArgumentError));
+                Assert.Equal(NTripServiceStatus.Disabled, page.StateService.NTripServiceStatus);
+            }
+
+            DifferentialViewModel none = Page(null);
+            await none.Start();
+            Assert.Contains(none.StateService.NTripNotification, new NTripNotification?[] { NTripNotification.ConnectionError, NTripNotification.ConnectionTimeout });
+        }
+    }
+}
