@@ -1,0 +1,84 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using VallaTro.Models;
+using VallaTro.Services;
+using Xunit;
+
+namespace VallaTro.Tests
+{
+    /// <summary>
+    /// UTCTimeSync's sync.dat read by 003's service run under mono-service with the clock stand-in.
+    /// </summary>
+    public class ClockSyncTests
+    {
+        private const string Key = "SYNC_KEY_PLACEHOLDER";
+
+        private static string Xor(string text) => new string(text.Select((c, i) => (char)(c ^ Key[i % Key.Length])).ToArray());
+
+        private static string Decode(string line) => Xor(Encoding.UTF8.GetString(Convert.FromBase64String(line)));
+
+        private static string SyncFile => Path.Combine(UTCTimeSync.SyncFolder, "sync.dat");
+
+        /// <summary>
+        /// Waits for the service's next tick to write sync.dat2 and gives its decoded line.
+        /// </summary>
+        private static string NextSync()
+        {
+            File.Delete(SyncFile + "2");
+            Assert.True(Locator.WaitFor(() => File.Exists(SyncFile + "2") && new FileInfo(SyncFile + "2").Length > 0, 45000));
+            return Decode(File.ReadAllLines(SyncFile + "2")[0]);
+        }
+
+        [Fact]
+        public void ServiceSyncsTheClockFromTodaysFileAndLeavesAnotherDaysAlone()
+        {
+            var settings = Locator.Get<Settings>();
+            settings.IstUTCSyncEnabled = true;
+            var parser = Locator.Get<Services.Nmea.NmeaParser>();
+            string gga = "GPGGA," + DateTime.UtcNow.ToString("HHmmss") + ".00,4712.00000,N,01130.00000,E,4,08,0.9,500.0,M,47.0,M,2.0,0001";
+            gga = "$" + gga + "*" + gga.Aggregate(0, (sum, c) => sum ^ c).ToString("X2");
+            parser.ParseLine(gga);
+
+            string[] written = File.ReadAllLines(SyncFile);
+            Assert.Equal(DateTime.Now.ToString("yyyyMMdd"), Decode(written[0]));
+            File.WriteAllLines(SyncFile, new[] { Convert.ToBase64String(Encoding.UTF8.GetBytes(Xor(DateTime.Now.AddDays(-1).ToString("yyyyMMdd")))), written[1], written[2] });
+
+            string folder = Path.Combine(Path.GetTempPath(), "clock-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string clockLog = Path.Combine(folder, "clock.log");
+            string service = Path.Combine(folder, "DrataTec.exe");
+            File.Copy(typeof(DrataTec.DrataTec).Assembly.Location, service);
+            string clock = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "obj", "libkernel32.so"));
+            File.WriteAllText(service + ".config", "<configuration><dllmap dll=\"kernel32.dll\" target=\"" + clock + "\" /></configuration>");
+            var start = new ProcessStartInfo("mono-service", "--no-daemon -l:" + Path.Combine(folder, "lock") + " -d:" + folder + " " + service) { UseShellExecute = false };
+            start.EnvironmentVariables["CLOCK_STANDIN_LOG"] = clockLog;
+            start.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local:" + folder;
+            using (Process process = Process.Start(start))
+            {
+                try
+                {
+                    Assert.Equal("", NextSync());
+                    Assert.False(File.Exists(clockLog));
+
+                    parser.ParseLine(gga);
+                    string synced = NextSync();
+                    double minutes = (DateTime.Now - DateTime.Today).TotalMinutes;
+                    if (minutes > 11 && minutes < 1429)
+                    {
+                        Assert.Equal(DateTime.Now.ToString("h:mm:ss tt").Length, synced.Length);
+                        Assert.StartsWith(DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm"), File.ReadAllText(clockLog).Substring(0, 16));
+                        parser.ParseLine(gga);
+                        Assert.Equal(synced, settings.LastUTCSync);
+                    }
+                }
+                finally
+                {
+                    process.Kill();
+                }
+            }
+        }
+    }
+}
