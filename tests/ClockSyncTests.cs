@@ -20,6 +20,15 @@ namespace VallaTro.Tests
 
         private static string Decode(string line) => Xor(Encoding.UTF8.GetString(Convert.FromBase64String(line)));
 
+        /// <summary>
+        /// A GGA sentence with the time now.
+        /// </summary>
+        private static string Gga()
+        {
+            string gga = "GPGGA," + DateTime.UtcNow.ToString("HHmmss") + ".00,4712.00000,N,01130.00000,E,4,08,0.9,500.0,M,47.0,M,2.0,0001";
+            return "$" + gga + "*" + gga.Aggregate(0, (sum, c) => sum ^ c).ToString("X2");
+        }
+
         private static string SyncFile => Path.Combine(UTCTimeSync.SyncFolder, "sync.dat");
 
         /// <summary>
@@ -38,9 +47,7 @@ namespace VallaTro.Tests
             var settings = Locator.Get<Settings>();
             settings.IstUTCSyncEnabled = true;
             var parser = Locator.Get<Services.Nmea.NmeaParser>();
-            string gga = "GPGGA," + DateTime.UtcNow.ToString("HHmmss") + ".00,4712.00000,N,01130.00000,E,4,08,0.9,500.0,M,47.0,M,2.0,0001";
-            gga = "$" + gga + "*" + gga.Aggregate(0, (sum, c) => sum ^ c).ToString("X2");
-            parser.ParseLine(gga);
+            parser.ParseLine(Gga());
 
             string[] written = File.ReadAllLines(SyncFile);
             Assert.Equal(DateTime.Now.ToString("yyyyMMdd"), Decode(written[0]));
@@ -63,14 +70,15 @@ namespace VallaTro.Tests
                     Assert.Equal("", NextSync());
                     Assert.False(File.Exists(clockLog));
 
-                    parser.ParseLine(gga);
+                    parser.ParseLine(Gga());
                     string synced = NextSync();
                     double minutes = (DateTime.Now - DateTime.Today).TotalMinutes;
                     if (minutes > 11 && minutes < 1429)
                     {
                         Assert.Equal(DateTime.Now.ToString("h:mm:ss tt").Length, synced.Length);
-                        Assert.StartsWith(DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm"), File.ReadAllText(clockLog).Substring(0, 16));
-                        parser.ParseLine(gga);
+                        DateTime set = DateTime.ParseExact(File.ReadAllText(clockLog).Trim(), "yyyy-MM-dd HH:mm:ss", null);
+                        Assert.InRange((DateTime.UtcNow - set).TotalSeconds, 0, 60);
+                        parser.ParseLine(Gga());
                         Assert.Equal(synced, settings.LastUTCSync);
                     }
                 }

@@ -12,7 +12,24 @@ namespace VallaTro.Tests
     /// </summary>
     public static class Locator
     {
-        private static readonly Lazy<ViewModelLocator> instance = new Lazy<ViewModelLocator>(() => new ViewModelLocator());
+        /// <summary>
+        /// The tests keep pool threads blocked in waits, and Mono adds a pool thread only every
+        /// half second, while NtripClient gives a connect half a second and Mono completes it on a
+        /// pool thread: so the pool is grown to eight threads before the first test.
+        /// </summary>
+        private static readonly Lazy<ViewModelLocator> instance = new Lazy<ViewModelLocator>(() =>
+        {
+            ThreadPool.SetMinThreads(32, 32);
+            var running = new CountdownEvent(8);
+            for (int i = 0; i < 8; i++)
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    running.Signal();
+                    running.Wait();
+                });
+            running.Wait();
+            return new ViewModelLocator();
+        });
 
         public static ViewModelLocator Instance => instance.Value;
 
