@@ -69,6 +69,16 @@ namespace VallaTro.Tests
         }
 
         [Fact]
+        public void MainWindowShowsThePageItNavigatesTo()
+        {
+            MainWindowViewModel main = Locator.Instance.Main;
+            main.NavigateCommand.Execute("Differential");
+            Assert.Same(Locator.Instance.Differential, main.CurrentPage);
+            main.NavigateCommand.Execute("About");
+            Assert.Same(Locator.Instance.About, main.CurrentPage);
+        }
+
+        [Fact]
         public void MapColumnsFollowMockLocation()
         {
             MapViewViewModel map = Locator.Instance.MapView;

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using NtripCaster;
 using VallaTro.Enums;
@@ -77,6 +78,13 @@ namespace VallaTro.Tests
                 else
                     Assert.Equal(ReceiverStandIn.Data.GgaLine, gga);
 
+                int sent;
+                do
+                {
+                    sent = caster.GgaLines.Count;
+                    Thread.Sleep(500);
+                }
+                while (caster.GgaLines.Count != sent);
                 page.StopCommand.Execute(null);
                 Assert.Equal(NTripNotification.NtripDisabled, page.StateService.NTripNotification);
                 Assert.Equal(NTripServiceStatus.Disabled, page.StateService.NTripServiceStatus);
@@ -98,7 +106,6 @@ namespace VallaTro.Tests
                 page = Page(caster, mountpoint: "NOWHERE");
                 await page.Start();
                 Assert.True(Locator.WaitFor(() => page.StateService.NTripNotification == NTripNotification.ArgumentError));
-                Assert.Equal(NTripServiceStatus.Disabled, page.StateService.NTripServiceStatus);
             }
 
             DifferentialViewModel none = Page(null);

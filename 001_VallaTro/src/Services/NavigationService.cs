@@ -16,8 +16,6 @@ namespace VallaTro.Services
 
         public string CurrentPageKey => _history.Count > 0 ? _history.Peek() : null;
 
-        public object Parameter { get; private set; }
-
         /// <summary>
         /// Stays on the first page when there is nothing to go back to.
         /// </summary>
@@ -26,7 +24,6 @@ namespace VallaTro.Services
             if (_history.Count < 2)
                 return;
             _history.Pop();
-            Parameter = null;
             Navigated?.Invoke(this, EventArgs.Empty);
         }
 
@@ -35,10 +32,12 @@ namespace VallaTro.Services
             NavigateTo(pageKey, null);
         }
 
+        /// <summary>
+        /// The pages take no parameter.
+        /// </summary>
         public void NavigateTo(string pageKey, object parameter)
         {
             _history.Push(pageKey);
-            Parameter = parameter;
             Navigated?.Invoke(this, EventArgs.Empty);
         }
     }

@@ -40,7 +40,7 @@ namespace VallaTro.ViewModels
             SimpleIoc.Default.Register<Services.Nmea.NmeaParser>();
             SimpleIoc.Default.Register<SettingsProvider>();
             SimpleIoc.Default.Register<Settings>(() => ServiceLocator.Current.GetInstance<SettingsProvider>().Read());
-            SimpleIoc.Default.Register<AlarmSettings>();
+            SimpleIoc.Default.Register<AlarmSettings>(() => ServiceLocator.Current.GetInstance<Settings>().AlarmSettings);
             SimpleIoc.Default.Register<PipeService>();
             SimpleIoc.Default.Register<NtripClient>();
             SimpleIoc.Default.Register<DipClient>();

@@ -6,7 +6,7 @@ namespace NmeaParser.Nmea.Gps
         internal SatelliteVehicle(string[] parts, int index)
         {
             PrnNumber = NmeaMessage.ToInt(parts[index]);
-            SignalToNoiseRatio = index + 3 < parts.Length ? NmeaMessage.ToInt(parts[index + 3], -1) : -1;
+            SignalToNoiseRatio = NmeaMessage.ToInt(parts[index + 3], -1);
         }
 
         public int PrnNumber { get; }
