@@ -36,7 +36,11 @@ namespace VallaTro.Tests
         /// <summary>
         /// The locator's registered instance of a service.
         /// </summary>
-        public static T Get<T>() => instance.Value == null ? default(T) : CommonServiceLocator.ServiceLocator.Current.GetInstance<T>();
+        public static T Get<T>()
+        {
+            _ = instance.Value;
+            return CommonServiceLocator.ServiceLocator.Current.GetInstance<T>();
+        }
 
         /// <summary>
         /// Waits up to ten seconds for the condition.

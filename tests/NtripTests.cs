@@ -85,8 +85,16 @@ namespace VallaTro.Tests
                     Thread.Sleep(500);
                 }
                 while (caster.GgaLines.Count != sent);
+                // Closing can race with the receive loop's next read, which may report the closed
+                // link once more afterwards: Stop's own report is the first one.
+                var reported = new System.Collections.Generic.List<NTripNotification?>();
+                page.StateService.PropertyChanged += (s, e) =>
+                {
+                    if (e.PropertyName == nameof(page.StateService.NTripNotification))
+                        reported.Add(page.StateService.NTripNotification);
+                };
                 page.StopCommand.Execute(null);
-                Assert.Equal(NTripNotification.NtripDisabled, page.StateService.NTripNotification);
+                Assert.Equal(NTripNotification.NtripDisabled, reported.First());
                 Assert.Equal(NTripServiceStatus.Disabled, page.StateService.NTripServiceStatus);
             }
         }
@@ -102,10 +110,14 @@ namespace VallaTro.Tests
                 DifferentialViewModel page = Page(caster, password: "wrong");
                 await page.Start();
                 Assert.True(Locator.WaitFor(() => page.StateService.NTripNotification == NTripNotification.AuthError));
+                // A refusal that arrives before StartNtrip starts its watcher leaves the watcher
+                // running, and it would break a later test's stream: Stop ends it.
+                page.StopCommand.Execute(null);
 
                 page = Page(caster, mountpoint: "NOWHERE");
                 await page.Start();
                 Assert.True(Locator.WaitFor(() => page.StateService.NTripNotification == NTripNotification.ArgumentError));
+                page.StopCommand.Execute(null);
             }
 
             DifferentialViewModel none = Page(null);

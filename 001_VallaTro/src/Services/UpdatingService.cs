@@ -14,7 +14,7 @@ namespace VallaTro.Services
     /// </summary>
     public class UpdatingService
     {
-        public string UpdateFolder =>
+        private static string UpdateFolder =>
             ConfigurationManager.AppSettings["UpdateFolder"]
             ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "VallaTro", "Updates");
 

@@ -42,7 +42,7 @@ namespace VallaTro.Services.Nmea
         }
 
         /// <summary>
-        /// Starts reading the stream; reading ends when the stream ends or fails.
+        /// Starts reading the stream; reading ends when the stream ends, fails or is closed.
         /// </summary>
         public void Start(Stream stream)
         {
@@ -75,6 +75,10 @@ namespace VallaTro.Services.Nmea
             }
             catch (ObjectDisposedException)
             {
+            }
+            catch (TimeoutException)
+            {
+                // Mono's serial port stream reports a port closed under a pending read this way.
             }
         }
 
