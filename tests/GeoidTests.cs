@@ -20,6 +20,8 @@ namespace VallaTro.Tests
             Assert.Equal(GridFile.Height(40.25, 250.25), grid.Interg(40.25, 250.25), 3);
             Assert.Equal(GridFile.Height(42.2, 252.3), grid.Interg(42.2, 252.3), 3);
             Assert.Equal(GridFile.Height(41.2, 251.3), grid.Interg(41.2, 251.3), 3);
+            Assert.Equal(GridFile.Height(44.2, 252.3), grid.Interg(44.2, 252.3), 3);
+            Assert.Equal(GridFile.Height(42.2, 253.7), grid.Interg(42.2, 253.7), 3);
         }
 
         [Fact]
@@ -38,6 +40,30 @@ namespace VallaTro.Tests
             Dataset bad = Dataset.ReadRecord("NO POSITION".PadRight(40) + "45", Format.FF1);
             Assert.Equal(-999, bad.Lat);
             Assert.Equal(-999, bad.Lon);
+        }
+
+        [Fact]
+        public void FreeFormatFilesAreReadByTheirColumnsAndSouthernPointsWritten()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllLines(path, new[] { "   Miami FL" + new string(' ', 34) + "25 49 11  80 16 47.0", " JARVIS ISLAND" + new string(' ', 27) + "-0 02     160 02" });
+            var ff1 = Dataset.Read(path, Format.FF1);
+            Assert.Equal("   Miami FL", ff1[0].Text.TrimEnd());
+            Assert.Equal(25 + 49 / 60.0 + 11 / 3600.0, ff1[0].Lat, 6);
+            Assert.Equal(80 + 16 / 60.0 + 47 / 3600.0, ff1[0].Lon, 6);
+            Assert.Equal(-2 / 60.0, ff1[1].Lat, 6);
+
+            File.WriteAllLines(path, new[] { " 42 42 42.4242 104 04 04.44445  DATA PT #4077 ", "30 17 089 01 " });
+            var ff2 = Dataset.Read(path, Format.FF2);
+            Assert.Equal("DATA PT #4077", ff2[0].Text);
+            Assert.Equal(42 + 42 / 60.0 + 42.4242 / 3600, ff2[0].Lat, 6);
+            Assert.Equal(104 + 4 / 60.0 + 4.44445 / 3600, ff2[0].Lon, 6);
+            Assert.Equal(30 + 17 / 60.0, ff2[1].Lat, 6);
+            Assert.Equal(89 + 1 / 60.0, ff2[1].Lon, 6);
+
+            using (var stream = new FileStream(path, FileMode.Create))
+                new Dataset { Text = "SOUTH", Lat = -(37 + 21 / 60.0), Lon = 140, PosEast = true }.Write(Format.FF1, stream, 10.356, 0, -999, -999);
+            Assert.Equal("SOUTH".PadRight(40) + "-37 21  0.00000 140  0  0.00000   10.356", File.ReadAllText(path).TrimEnd('\n'));
         }
 
         [Fact]

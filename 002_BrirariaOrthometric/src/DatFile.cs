@@ -258,11 +258,11 @@ namespace Briraria.Orthometric
 
 			// Picks a spline by how far the cell is from the grid edge. Near the edge it falls
 			// back to bilinear interpolation.
-			if (i_row >= 3 && i_row < latNum - 2 && i_col >= 3 && i_col < lonNum - 2)
+			if (i_row >= 2 && i_row < latNum - 3 && i_col >= 2 && i_col < lonNum - 3)
 			{
 				return Utilities.Spline6(xlat, xlon, this);
 			}
-			else if (i_row >= 2 && i_row < latNum - 1 && i_col >= 2 && i_col < lonNum - 1)
+			else if (i_row >= 1 && i_row < latNum - 2 && i_col >= 1 && i_col < lonNum - 2)
 			{
 				return Utilities.Spline4(xlat, xlon, this);
 			}

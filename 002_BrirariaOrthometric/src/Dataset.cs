@@ -39,10 +39,10 @@ namespace Briraria.Orthometric
                 string lon_dms = Utilities.DD2DMS(PosEast ? Lon : (360 - Lon));
                 Debug.Write("In WriteFF1 lat_dms = {0}  lon_dms = {1}\n", lat_dms, lon_dms);
                 // The slices assume DD2DMS returns degrees in columns 0-2, minutes in 3-4 and
-                // seconds in 5-12; a shorter string makes Substring throw.
-                string ilat_deg = lat_dms.Substring(0, 3);
-                string ilat_min = lat_dms.Substring(3, 2);
-                string ilat_sec = lat_dms.Substring(5, 8);
+                // seconds in 5-12; a southern latitude's degrees take a fourth column for the sign.
+                string ilat_deg = lat_dms.Substring(0, lat_dms.Length - 10);
+                string ilat_min = lat_dms.Substring(lat_dms.Length - 10, 2);
+                string ilat_sec = lat_dms.Substring(lat_dms.Length - 8, 8);
                 string ilon_deg = lon_dms.Substring(0, 3);
                 string ilon_min = lon_dms.Substring(3, 2);
                 string ilon_sec = lon_dms.Substring(5, 8);
@@ -203,9 +203,8 @@ namespace Briraria.Orthometric
                     if (card.Length < 5)
                         break;
 
-                    // The line is trimmed before the fixed columns are cut, so leading spaces
-                    // shift every column.
-                    Dataset vec_data = Dataset.ReadRecord(card.Trim(), format);
+                    // Only the end is trimmed, and a short line is padded to its numbers' columns.
+                    Dataset vec_data = Dataset.ReadRecord(card.TrimEnd().PadRight(format == Format.FF1 ? 40 : 32), format);
 
                     obs_stations.Add(vec_data);
                 }
@@ -242,7 +241,7 @@ namespace Briraria.Orthometric
             {
                 // Only latitude keeps a sign; a negative longitude degree is added as is, so its
                 // minutes and seconds count the wrong way.
-                if (dval[0] < 0)
+                if (card.Substring(format == Format.FF1 ? 40 : 0).TrimStart().StartsWith("-"))
                 {
                     sign_lat = -1;
                     dval[0] = dval[0] * -1;
