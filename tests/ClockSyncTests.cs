@@ -50,8 +50,8 @@ namespace VallaTro.Tests
             parser.ParseLine(Gga());
 
             string[] written = File.ReadAllLines(SyncFile);
-            Assert.Equal(DateTime.Now.ToString("yyyyMMdd"), Decode(written[0]));
-            File.WriteAllLines(SyncFile, new[] { Convert.ToBase64String(Encoding.UTF8.GetBytes(Xor(DateTime.Now.AddDays(-1).ToString("yyyyMMdd")))), written[1], written[2] });
+            Assert.Equal(DateTime.UtcNow.ToString("yyyyMMdd"), Decode(written[0]));
+            File.WriteAllLines(SyncFile, new[] { Convert.ToBase64String(Encoding.UTF8.GetBytes(Xor(DateTime.UtcNow.AddDays(-1).ToString("yyyyMMdd")))), written[1], written[2] });
 
             string folder = Path.Combine(Path.GetTempPath(), "clock-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);

@@ -109,7 +109,7 @@ namespace DrataTec
                             DateTime senderTime = DateTime.Parse(sender_now);
                             DateTime listener = DateTime.Parse(listener_now);
 
-                            DateTime now = DateTime.Now;
+                            DateTime now = DateTime.UtcNow;
                             string now_date = now.ToString("yyyyMMdd");
                             if (date.Equals(now_date))
                             {

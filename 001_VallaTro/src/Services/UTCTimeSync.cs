@@ -11,7 +11,7 @@ namespace VallaTro.Services
 {
     /// <summary>
     /// Hands the receiver's UTC time to the clock sync service: on each GGA sentence with a time
-    /// it writes sync.dat (today's date, the receiver's time and the local time it arrived), each
+    /// it writes sync.dat (today's date, the receiver's time and the time it arrived, all in UTC), each
     /// line base64 of the text XOR-ed with the key the service uses, and reads back the time the
     /// service last synced from sync.dat2.
     /// </summary>
@@ -38,7 +38,7 @@ namespace VallaTro.Services
             if (!_settings.IstUTCSyncEnabled || gga.FixTime == null)
                 return;
 
-            DateTime arrived = DateTime.Now;
+            DateTime arrived = DateTime.UtcNow;
             DateTime receiverTime = DateTime.UtcNow.Date.Add(gga.FixTime.Value);
             string path = Path.Combine(SyncFolder, "sync.dat");
             Directory.CreateDirectory(SyncFolder);
