@@ -88,11 +88,19 @@ namespace VallaTro.Tests
             }
         }
 
+        /// <summary>
+        /// The receiver goes away under the app, as a pulled cable does.
+        /// </summary>
+        public void Stop()
+        {
+            if (!_socat.HasExited)
+                _socat.Kill();
+        }
+
         public void Dispose()
         {
             Locator.Instance.Main.Disconnect();
-            if (!_socat.HasExited)
-                _socat.Kill();
+            Stop();
         }
     }
 }

@@ -1,5 +1,8 @@
+using System.ComponentModel;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using VallaTro.Enums;
 using VallaTro.Enums.Nmea;
 using VallaTro.Models;
@@ -85,6 +88,11 @@ namespace VallaTro.Tests
                 Assert.Equal("#FF3B30", rtk.Row2Color);
                 Assert.Equal("0", rtk.GpsSecondColumnSats);
 
+                receiver.Send("PSAT,RTKSTAT,FIX,RTCM3,1.2,,0.5,(QZS,QL1,1,A,QL2,1,B),0.9,,31.2,4,7");
+                Assert.True(Locator.WaitFor(() => rtk.Row4Color == "#FF3B30"));
+                Assert.Equal("#757575", rtk.Row2Color);
+                Assert.Equal("#757575", rtk.Row3Color);
+
                 Locator.Instance.Main.Disconnect();
                 Assert.Equal("0", rtk.GpsFirstColumnSats);
                 Assert.Equal("#757575", rtk.Row2Color);
@@ -117,6 +125,62 @@ namespace VallaTro.Tests
                 Assert.Equal(21, data.BeidouSatellites.Single().PrnNumber);
                 Assert.Equal(193, data.QzssSatellites.Single().PrnNumber);
                 Assert.Equal(1, data.QzssSatsInView);
+            }
+        }
+
+        [Fact]
+        public async Task FreshAlarmLimitsAreOff()
+        {
+            JsonConvert.PopulateObject(JsonConvert.SerializeObject(new AlarmSettings()), Locator.Get<AlarmSettings>());
+            PositionViewModel position = Locator.Instance.Position;
+            using (var receiver = new ReceiverStandIn())
+            {
+                await receiver.Connect();
+                receiver.Send(Gga.Replace(",5,08,", ",4,08,"), "GPGST,101500.00,0.1,0.012,0.016,30.0,0.012,0.016,0.03");
+                Assert.True(Locator.WaitFor(() => position.HRms == "0.020"));
+                Assert.True(position.IsHRmsValid);
+                Assert.Equal("0.036", position.D3Rms);
+                Assert.True(position.IsD3RmsValid);
+            }
+        }
+
+        [Fact]
+        public async Task LostLinkIsDisconnectedAndAlertedOnceButDisconnectIsNot()
+        {
+            StateService state = ReceiverStandIn.State;
+            state.IsLostConnectionAlert = true;
+            state.IsLocalNotification = true;
+            int alerts = 0;
+            PropertyChangedEventHandler count = (s, e) =>
+            {
+                if (e.PropertyName == nameof(StateService.Notification) && state.Notification == "Receiver connection lost")
+                {
+                    alerts++;
+                    state.Notification = null;
+                }
+            };
+            state.PropertyChanged += count;
+            try
+            {
+                using (var receiver = new ReceiverStandIn())
+                {
+                    await receiver.Connect();
+                    Locator.Instance.Main.Disconnect();
+                    await receiver.Connect();
+                    await receiver.Connect();
+                    Assert.Equal(ReceiverConnectionStatus.Connected, state.ReceiverConnectionStatus);
+                    Assert.Equal(0, alerts);
+
+                    receiver.Stop();
+                    Assert.True(Locator.WaitFor(() => state.ReceiverConnectionStatus == ReceiverConnectionStatus.Disconnected));
+                    Thread.Sleep(500);
+                    Assert.Equal(1, alerts);
+                }
+            }
+            finally
+            {
+                state.PropertyChanged -= count;
+                state.IsLostConnectionAlert = false;
             }
         }
 

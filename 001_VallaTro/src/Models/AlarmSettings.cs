@@ -11,9 +11,9 @@ namespace VallaTro.Models
 
         public DifferentialType Differential { get; set; }
 
-        public float? H_RMS_Limit { get; set; }
+        public float? H_RMS_Limit { get; set; } = 0;
 
-        public float? D_RMS_Limit { get; set; }
+        public float? D_RMS_Limit { get; set; } = 0;
 
         public int PDOP_Mask { get; set; }
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Timers;
-using VallaTro.Enums;
 using VallaTro.Services.NotificationServices;
 
 namespace VallaTro.Services
@@ -9,7 +7,8 @@ namespace VallaTro.Services
     /// <summary>
     /// Alerts when a position figure breaks its alarm limit: the flags are set by the position
     /// page, and a flag turning false alerts once, or every few seconds while it stays false when
-    /// continuous alerts are on. A lost receiver connection alerts when that alert is on.
+    /// continuous alerts are on. A lost receiver link, which the main window reports, alerts when
+    /// that alert is on.
     /// </summary>
     public class AlarmNotificationService
     {
@@ -27,7 +26,6 @@ namespace VallaTro.Services
             _stateService = stateService;
             _soundNotificationService = soundNotificationService;
             _localNotificationService = localNotificationService;
-            _stateService.PropertyChanged += StateServiceOnPropertyChanged;
             _repeatTimer.Elapsed += (s, e) => RepeatAlerts();
             _repeatTimer.Start();
         }
@@ -70,10 +68,9 @@ namespace VallaTro.Services
                 Alert(figure + " is out of its alarm limit");
         }
 
-        private void StateServiceOnPropertyChanged(object sender, PropertyChangedEventArgs e)
+        public void OnConnectionLost()
         {
-            if (e.PropertyName == nameof(StateService.ReceiverConnectionStatus) && _stateService.IsLostConnectionAlert &&
-                _stateService.ReceiverConnectionStatus == ReceiverConnectionStatus.Disconnected)
+            if (_stateService.IsLostConnectionAlert)
                 Alert("Receiver connection lost");
         }
 

@@ -15,7 +15,8 @@ namespace VallaTro.ViewModels
 {
     /// <summary>
     /// The main window: picks the receiver link, connects and disconnects it, and shows the page
-    /// the navigation service is on. The last link type, device and baud rate are saved.
+    /// the navigation service is on. The last link type, device and baud rate are saved. A link
+    /// lost under the reader is disconnected and alerted.
     /// </summary>
     public class MainWindowViewModel : ViewModelBase
     {
@@ -44,7 +45,8 @@ namespace VallaTro.ViewModels
             .Select(rate => new ReceiverBaudRateComboItem { Name = rate.ToString(), BaudRateValue = rate }).ToList();
 
         public MainWindowViewModel(StateService stateService, UsbService usbService, BluetoothService bluetoothService,
-            Services.Nmea.NmeaParser nmeaParser, Settings settings, SettingsProvider settingsProvider, INavigationService navigationService)
+            Services.Nmea.NmeaParser nmeaParser, Settings settings, SettingsProvider settingsProvider, INavigationService navigationService,
+            AlarmNotificationService alarmNotificationService)
         {
             StateService = stateService;
             _usbService = usbService;
@@ -53,6 +55,11 @@ namespace VallaTro.ViewModels
             _settings = settings;
             _settingsProvider = settingsProvider;
             _navigationService = (NavigationService)navigationService;
+            _nmeaParser.ConnectionLost += (s, e) =>
+            {
+                Disconnect();
+                alarmNotificationService.OnConnectionLost();
+            };
             _navigationService.Navigated += (s, e) => CurrentPage = PageOf(_navigationService.CurrentPageKey);
 
             _selectedConnectionType = ConnectionTypes.First(c => c.ConnectionType == settings.ConnectionType);

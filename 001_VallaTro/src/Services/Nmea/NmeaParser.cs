@@ -17,7 +17,7 @@ namespace VallaTro.Services.Nmea
     /// <summary>
     /// Reads the receiver's sentences line by line on a background thread and fills DataProvider.
     /// NmeaReceiverStatus is Receiving while sentences arrive and NotReceiving once none has come
-    /// for SilenceTimeout.
+    /// for SilenceTimeout. ConnectionLost is raised when reading ends by itself, not through Stop.
     /// </summary>
     public class NmeaParser
     {
@@ -33,6 +33,8 @@ namespace VallaTro.Services.Nmea
         private readonly Queue<string> _terminal = new Queue<string>();
         private Thread _reader;
         private Timer _silenceTimer;
+
+        public event EventHandler ConnectionLost;
 
         public NmeaParser(DataProvider data, StateService stateService, UTCTimeSync utcTimeSync)
         {
@@ -56,6 +58,7 @@ namespace VallaTro.Services.Nmea
         {
             _silenceTimer?.Dispose();
             _silenceTimer = null;
+            _reader = null;
             _stateService.NmeaReceiverStatus = NMEAReceiverStatus.NotReceiving;
         }
 
@@ -80,6 +83,8 @@ namespace VallaTro.Services.Nmea
             {
                 // Mono's serial port stream reports a port closed under a pending read this way.
             }
+            if (_reader == Thread.CurrentThread)
+                ConnectionLost?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -170,12 +175,12 @@ namespace VallaTro.Services.Nmea
             }
 
             string[] head = body.Split('(')[0].Split(',');
-            string[] tail = body.Substring(body.LastIndexOf(')') + 1).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] tail = body.Substring(body.LastIndexOf(')') + 1).Split(',');
 
             _data.Receiving = head[3];
             _data.Channels = channels;
-            if (tail.Length > 3)
-                _data.AccStat = tail[3];
+            if (tail.Length > 4 && uint.TryParse(tail[4], NumberStyles.HexNumber, null, out _))
+                _data.AccStat = tail[4];
         }
 
         /// <summary>
