@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
@@ -135,31 +136,43 @@ namespace VallaTro.Tests
             }
         }
 
+        /// <summary>
+        /// A local web server on the addresses the tests' configuration names: each request gets
+        /// the answer for its path, or 404 where that is null.
+        /// </summary>
+        private static HttpListener Serve(Func<string, byte[]> answer)
+        {
+            var server = new HttpListener();
+            server.Prefixes.Add("http://127.0.0.1:18080/");
+            server.Start();
+            new Thread(() =>
+            {
+                while (server.IsListening)
+                {
+                    try
+                    {
+                        HttpListenerContext context = server.GetContext();
+                        byte[] body = answer(context.Request.Url.AbsolutePath);
+                        if (body == null)
+                            context.Response.StatusCode = 404;
+                        else
+                            context.Response.OutputStream.Write(body, 0, body.Length);
+                        context.Response.Close();
+                    }
+                    catch (HttpListenerException)
+                    {
+                    }
+                }
+            }) { IsBackground = true }.Start();
+            return server;
+        }
+
         [Fact]
         public void AboutPageShowsNewerSameAndNoVersion()
         {
             string served = "";
-            using (var server = new HttpListener())
+            using (Serve(path => System.Text.Encoding.ASCII.GetBytes(served)))
             {
-                server.Prefixes.Add("http://127.0.0.1:18080/version/");
-                server.Start();
-                new Thread(() =>
-                {
-                    while (server.IsListening)
-                    {
-                        try
-                        {
-                            HttpListenerContext context = server.GetContext();
-                            byte[] text = System.Text.Encoding.ASCII.GetBytes(served);
-                            context.Response.OutputStream.Write(text, 0, text.Length);
-                            context.Response.Close();
-                        }
-                        catch (HttpListenerException)
-                        {
-                        }
-                    }
-                }) { IsBackground = true }.Start();
-
                 AboutViewModel about = Locator.Instance.About;
                 served = "99.0";
                 about.InitializeCommand.Execute(null);
@@ -177,6 +190,40 @@ namespace VallaTro.Tests
                 about.InitializeCommand.Execute(null);
                 Assert.True(Locator.WaitFor(() => about.DownloadButtonVisibility == "Collapsed"));
                 Assert.Equal("You already have the latest version", about.CurrentVersionStatusText);
+            }
+        }
+
+        [Fact]
+        public void AboutDownloadFetchesTheInstallerOrLeavesNoFile()
+        {
+            byte[] installer = Enumerable.Range(0, 200000).Select(i => (byte)(i * 7)).ToArray();
+            bool published = false;
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "VallaTro", "Updates");
+            using (Serve(path => path == "/version/" ? System.Text.Encoding.ASCII.GetBytes("98.0")
+                : path == "/installer/VallaTro-98.0.msi" && published ? installer : null))
+            {
+                MainWindowViewModel main = Locator.Instance.Main;
+                AboutViewModel about = Locator.Instance.About;
+                StateService state = about.StateService;
+                try
+                {
+                    state.Notification = null;
+                    about.DownloadButtonClickCommand.Execute(null);
+                    Assert.True(Locator.WaitFor(() => state.Notification == "The new version could not be downloaded."));
+                    Assert.Empty(Directory.GetFiles(folder, "VallaTro-98.0*"));
+                    main.LaterCommand.Execute(null);
+                    Assert.Null(state.UpdatePopupToShow);
+
+                    published = true;
+                    about.DownloadButtonClickCommand.Execute(null);
+                    Assert.True(Locator.WaitFor(() => state.UpdatePopupToShow == UpdatingPopupType.ReadyToInstall));
+                    Assert.Equal(installer, File.ReadAllBytes(Path.Combine(folder, "VallaTro-98.0.msi")));
+                }
+                finally
+                {
+                    state.UpdatePopupToShow = null;
+                    File.Delete(Path.Combine(folder, "VallaTro-98.0.msi"));
+                }
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Threading.Tasks;
@@ -7,10 +8,11 @@ using System.Threading.Tasks;
 namespace VallaTro.Services
 {
     /// <summary>
-    /// Looks up the newest released version. The app's configuration names the address whose text
-    /// is that version (appSettings UpdateVersionUrl) and the folder downloaded installers are
-    /// kept in (appSettings UpdateFolder, by default VallaTro\Updates in the user's documents);
-    /// an installer is named VallaTro-{version}.msi.
+    /// Looks up the newest released version and downloads and starts its installer. The app's
+    /// configuration names the address whose text is that version (appSettings UpdateVersionUrl),
+    /// the address of an installer (UpdateInstallerUrl, {version} standing for the version) and
+    /// the folder downloaded installers are kept in (appSettings UpdateFolder, by default
+    /// VallaTro\Updates in the user's documents); an installer is named VallaTro-{version}.msi.
     /// </summary>
     public class UpdatingService
     {
@@ -40,9 +42,47 @@ namespace VallaTro.Services
             }
         }
 
+        private static string InstallerPath(Version version) => Path.Combine(UpdateFolder, "VallaTro-" + version + ".msi");
+
         public bool CheckIfVersionDownloaded(Version version)
         {
-            return File.Exists(Path.Combine(UpdateFolder, "VallaTro-" + version + ".msi"));
+            return File.Exists(InstallerPath(version));
+        }
+
+        /// <summary>
+        /// Downloads the version's installer into the update folder, reporting the percentage done;
+        /// false, with no file left, when it cannot be had.
+        /// </summary>
+        public async Task<bool> DownloadVersionAsync(Version version, Action<int> progress)
+        {
+            string url = ConfigurationManager.AppSettings["UpdateInstallerUrl"];
+            string part = InstallerPath(version) + ".part";
+            if (string.IsNullOrEmpty(url))
+                return false;
+            Directory.CreateDirectory(UpdateFolder);
+            try
+            {
+                using (var client = new WebClient())
+                {
+                    client.DownloadProgressChanged += (s, e) => progress(e.ProgressPercentage);
+                    await client.DownloadFileTaskAsync(url.Replace("{version}", version.ToString()), part);
+                }
+                File.Move(part, InstallerPath(version));
+                return true;
+            }
+            catch (WebException)
+            {
+                File.Delete(part);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Opens the downloaded installer (an .msi, which Windows hands to its installer).
+        /// </summary>
+        public void StartInstaller(Version version)
+        {
+            Process.Start(InstallerPath(version));
         }
     }
 }

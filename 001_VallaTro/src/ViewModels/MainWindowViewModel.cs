@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -16,7 +17,9 @@ namespace VallaTro.ViewModels
     /// <summary>
     /// The main window: picks the receiver link, connects and disconnects it, and shows the page
     /// the navigation service is on. The last link type, device and baud rate are saved. A link
-    /// lost under the reader is disconnected and alerted.
+    /// lost under the reader is disconnected and alerted. While StateService.UpdatePopupToShow is
+    /// set, the window shows the update popup: DownloadProgress downloads the newest version's
+    /// installer and then turns ReadyToInstall, whose Install starts it and closes the app.
     /// </summary>
     public class MainWindowViewModel : ViewModelBase
     {
@@ -26,12 +29,14 @@ namespace VallaTro.ViewModels
         private readonly Settings _settings;
         private readonly SettingsProvider _settingsProvider;
         private readonly NavigationService _navigationService;
+        private readonly UpdatingService _updatingService;
 
         private ReceiverConnectionTypeComboItem _selectedConnectionType;
         private List<UsbDevice> _devices = new List<UsbDevice>();
         private UsbDevice _selectedDevice;
         private ReceiverBaudRateComboItem _selectedBaudRate;
         private ViewModelBase _currentPage;
+        private int _downloadProgress;
 
         public StateService StateService { get; }
 
@@ -46,7 +51,7 @@ namespace VallaTro.ViewModels
 
         public MainWindowViewModel(StateService stateService, UsbService usbService, BluetoothService bluetoothService,
             Services.Nmea.NmeaParser nmeaParser, Settings settings, SettingsProvider settingsProvider, INavigationService navigationService,
-            AlarmNotificationService alarmNotificationService)
+            AlarmNotificationService alarmNotificationService, UpdatingService updatingService)
         {
             StateService = stateService;
             _usbService = usbService;
@@ -59,6 +64,12 @@ namespace VallaTro.ViewModels
             {
                 Disconnect();
                 alarmNotificationService.OnConnectionLost();
+            };
+            _updatingService = updatingService;
+            StateService.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(StateService.UpdatePopupToShow) && StateService.UpdatePopupToShow == UpdatingPopupType.DownloadProgress)
+                    DownloadUpdate();
             };
             _navigationService.Navigated += (s, e) => CurrentPage = PageOf(_navigationService.CurrentPageKey);
 
@@ -105,6 +116,15 @@ namespace VallaTro.ViewModels
             set => Set(ref _currentPage, value);
         }
 
+        /// <summary>
+        /// The percentage of the installer downloaded.
+        /// </summary>
+        public int DownloadProgress
+        {
+            get => _downloadProgress;
+            set => Set(ref _downloadProgress, value);
+        }
+
         private RelayCommand _refreshDevicesCommand;
         public RelayCommand RefreshDevicesCommand => _refreshDevicesCommand ?? (_refreshDevicesCommand = new RelayCommand(RefreshDevices));
 
@@ -116,6 +136,12 @@ namespace VallaTro.ViewModels
 
         private RelayCommand<string> _navigateCommand;
         public RelayCommand<string> NavigateCommand => _navigateCommand ?? (_navigateCommand = new RelayCommand<string>(key => _navigationService.NavigateTo(key)));
+
+        private RelayCommand _installCommand;
+        public RelayCommand InstallCommand => _installCommand ?? (_installCommand = new RelayCommand(Install));
+
+        private RelayCommand _laterCommand;
+        public RelayCommand LaterCommand => _laterCommand ?? (_laterCommand = new RelayCommand(() => StateService.UpdatePopupToShow = null));
 
         private IDeviceStreamService Service =>
             StateService.ConnectionType == ReceiverConnectionType.Bluetooth ? (IDeviceStreamService)_bluetoothService : _usbService;
@@ -156,6 +182,25 @@ namespace VallaTro.ViewModels
             _bluetoothService.CloseSerialDevice();
             StateService.IsRtkStatsActive = false;
             StateService.ReceiverConnectionStatus = ReceiverConnectionStatus.Disconnected;
+        }
+
+        private async void DownloadUpdate()
+        {
+            DownloadProgress = 0;
+            Version version = await _updatingService.GetLastVersionAsync();
+            if (version != null && await _updatingService.DownloadVersionAsync(version, percent => DownloadProgress = percent))
+                StateService.UpdatePopupToShow = UpdatingPopupType.ReadyToInstall;
+            else
+                StateService.Notification = "The new version could not be downloaded.";
+        }
+
+        private async void Install()
+        {
+            Version version = await _updatingService.GetLastVersionAsync();
+            if (version == null)
+                return;
+            _updatingService.StartInstaller(version);
+            System.Windows.Application.Current.Shutdown();
         }
 
         public override void Cleanup()
