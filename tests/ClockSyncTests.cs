@@ -2,7 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using VallaTro.Models;
 using VallaTro.Services;
 using Xunit;
@@ -21,15 +24,27 @@ namespace VallaTro.Tests
         private static string Decode(string line) => Xor(Encoding.UTF8.GetString(Convert.FromBase64String(line)));
 
         /// <summary>
-        /// A GGA sentence with the time now.
+        /// A GGA sentence with the time now, or that many minutes ahead.
         /// </summary>
-        private static string Gga()
+        private static string Gga(int minutesAhead = 0)
         {
-            string gga = "GPGGA," + DateTime.UtcNow.ToString("HHmmss") + ".00,4712.00000,N,01130.00000,E,4,08,0.9,500.0,M,47.0,M,2.0,0001";
+            string gga = "GPGGA," + DateTime.UtcNow.AddMinutes(minutesAhead).ToString("HHmmss") + ".00,4712.00000,N,01130.00000,E,4,08,0.9,500.0,M,47.0,M,2.0,0001";
             return "$" + gga + "*" + gga.Aggregate(0, (sum, c) => sum ^ c).ToString("X2");
         }
 
         private static string SyncFile => Path.Combine(UTCTimeSync.SyncFolder, "sync.dat");
+
+        /// <summary>
+        /// Whether the service syncs now: away from midnight UTC.
+        /// </summary>
+        private static bool InSyncHours
+        {
+            get
+            {
+                double minutes = (DateTime.UtcNow - DateTime.UtcNow.Date).TotalMinutes;
+                return minutes > 11 && minutes < 1429;
+            }
+        }
 
         /// <summary>
         /// Waits for the service's next tick to write sync.dat2 and gives its decoded line.
@@ -63,17 +78,18 @@ namespace VallaTro.Tests
             var start = new ProcessStartInfo("mono-service", "--no-daemon -l:" + Path.Combine(folder, "lock") + " -d:" + folder + " " + service) { UseShellExecute = false };
             start.EnvironmentVariables["CLOCK_STANDIN_LOG"] = clockLog;
             start.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local:" + folder;
+            File.Delete(SyncFile + "2");
             using (Process process = Process.Start(start))
             {
                 try
                 {
-                    Assert.Equal("", NextSync());
+                    Assert.True(Locator.WaitFor(() => !File.Exists(SyncFile), 45000));
+                    Assert.False(File.Exists(SyncFile + "2"));
                     Assert.False(File.Exists(clockLog));
 
                     parser.ParseLine(Gga());
                     string synced = NextSync();
-                    double minutes = (DateTime.Now - DateTime.Today).TotalMinutes;
-                    if (minutes > 11 && minutes < 1429)
+                    if (InSyncHours)
                     {
                         Assert.Equal(DateTime.Now.ToString("h:mm:ss tt").Length, synced.Length);
                         DateTime set = DateTime.ParseExact(File.ReadAllText(clockLog).Trim(), "yyyy-MM-dd HH:mm:ss", null);
@@ -87,6 +103,47 @@ namespace VallaTro.Tests
                     process.Kill();
                 }
             }
+        }
+
+        /// <summary>
+        /// The service's tick run in this process, where the app's writes of sync.dat share its named
+        /// mutex: after a short file, a file that is not base64 and a sync, the app still writes; a
+        /// receiver time an hour ahead of the clock is not synced.
+        /// </summary>
+        [Fact]
+        public void ServiceTickFreesTheSyncMutexAndSyncsNoFarTime()
+        {
+            var settings = Locator.Get<Settings>();
+            settings.IstUTCSyncEnabled = true;
+            var parser = Locator.Get<Services.Nmea.NmeaParser>();
+            var service = new DrataTec.DrataTec();
+            MethodInfo tick = typeof(DrataTec.DrataTec).GetMethod("Timer_Elapsed", BindingFlags.NonPublic | BindingFlags.Instance);
+            Action runTick = () =>
+            {
+                try { tick.Invoke(service, new object[] { null, null }); }
+                catch (TargetInvocationException) { }
+            };
+            Func<bool> appWrites = () => Task.Run(() => parser.ParseLine(Gga())).Wait(5000);
+
+            using (new Mutex(false, "BRIRARIASyncMutex"))
+            {
+                File.WriteAllLines(SyncFile, new[] { "MDEy", "MDEy" });
+                runTick();
+                Assert.True(appWrites());
+                File.WriteAllLines(SyncFile, new[] { "not base64", "MDEy", "MDEy" });
+                runTick();
+                Assert.True(appWrites());
+            }
+
+            File.Delete(SyncFile + "2");
+            parser.ParseLine(Gga(60));
+            runTick();
+            Assert.False(File.Exists(SyncFile + "2"));
+
+            parser.ParseLine(Gga());
+            runTick();
+            Assert.Equal(InSyncHours, File.Exists(SyncFile + "2"));
+            Assert.True(appWrites());
         }
     }
 }

@@ -74,13 +74,12 @@ namespace DrataTec
             string fullPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "BRIRARIATools");
             fullPath = Path.Combine(fullPath, "sync.dat");
 
-            bool write = true;
+            bool write = false;
             string lastDate = "";
+            Mutex mutex = null;
             
             try
             {
-                Mutex mutex = null;
-
                 try
                 {
                     mutex = Mutex.OpenExisting("BRIRARIASyncMutex");
@@ -113,14 +112,14 @@ namespace DrataTec
                             string now_date = now.ToString("yyyyMMdd");
                             if (date.Equals(now_date))
                             {
-                                TimeSpan time_start_dif = DateTime.Now - DateTime.Today;
+                                TimeSpan time_start_dif = now - now.Date;
 
                                 double minutes = time_start_dif.TotalMinutes;
 
                                 double seconds_dif = (now - listener).TotalSeconds;
                                 senderTime = senderTime.AddSeconds(seconds_dif);
 
-                                if (((now - senderTime).TotalMinutes) < 5 && minutes < 1430 && minutes > 10)
+                                if (Math.Abs((now - senderTime).TotalMinutes) < 5 && minutes < 1430 && minutes > 10)
                                 {
 
                                     EventLog.WriteEntry("Time synced to: " + senderTime.ToString());
@@ -144,14 +143,18 @@ namespace DrataTec
                         }
                     }
                 }
-                if (mutex != null)
-                {
-                    mutex.ReleaseMutex();
-                }
             }
             catch (FileNotFoundException f)
             {
                 EventLog.WriteEntry(f.Message);
+            }
+            finally
+            {
+                if (mutex != null)
+                {
+                    mutex.ReleaseMutex();
+                    mutex.Dispose();
+                }
             }
 
             if (!write)
@@ -163,7 +166,7 @@ namespace DrataTec
                  using (StreamWriter sw = new StreamWriter(fullPath+"2", false, System.Text.Encoding.ASCII))
                 {
                     bool createdNew;
-                    Mutex mutex = new Mutex(true, "BRIRARIASyncMutex", out createdNew);
+                    mutex = new Mutex(false, "BRIRARIASyncMutex", out createdNew);
                     mutex.WaitOne();
                     var z = Convert.ToBase64String(ConvertStringToByteArray(lastDate));
                     z = EncryptOrDecrypt(z.ToString(), "SYNC_KEY_PLACEHOLDER");
@@ -173,6 +176,7 @@ namespace DrataTec
                     sw.WriteLine(z);
                     sw.Flush();
                     mutex.ReleaseMutex();
+                    mutex.Dispose();
                  }
             }
 
