@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.IO;
 using Briraria.Orthometric;
 using ChannelControl.ViewModel;
@@ -7,6 +9,23 @@ namespace VallaTro.Tests
 {
     public class GeoidTests
     {
+        /// <summary>
+        /// Runs the checks where the decimal separator is a comma.
+        /// </summary>
+        private static void InCommaCulture(Action checks)
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                checks();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -22,6 +41,8 @@ namespace VallaTro.Tests
             Assert.Equal(GridFile.Height(41.2, 251.3), grid.Interg(41.2, 251.3), 3);
             Assert.Equal(GridFile.Height(44.2, 252.3), grid.Interg(44.2, 252.3), 3);
             Assert.Equal(GridFile.Height(42.2, 253.7), grid.Interg(42.2, 253.7), 3);
+            Assert.Throws<InvalidProgramException>(() => grid.Interg(42.2, 254.7));
+            Assert.Throws<InvalidProgramException>(() => grid.IntergIDW(42.2, 254.7));
         }
 
         [Fact]
@@ -31,6 +52,10 @@ namespace VallaTro.Tests
             Assert.Equal("STATION ONE", ff1.Text.Trim());
             Assert.Equal(38.51, ff1.Lat, 6);
             Assert.Equal(77.25, ff1.Lon, 6);
+
+            Dataset west = Dataset.ReadRecord("WEST".PadRight(40) + "25 30 0 -80 30 0", Format.FF1);
+            Assert.Equal(-80.5, west.Lon, 6);
+            Assert.Equal(-0.5, Dataset.ReadRecord("GREENWICH".PadRight(40) + "51 28 -0 30", Format.FF1).Lon, 6);
 
             Dataset ff2 = Dataset.ReadRecord("-14.5     170.25".PadRight(32) + "SAMOA", Format.FF2);
             Assert.Equal("SAMOA", ff2.Text);
@@ -43,7 +68,7 @@ namespace VallaTro.Tests
         }
 
         [Fact]
-        public void FreeFormatFilesAreReadByTheirColumnsAndSouthernPointsWritten()
+        public void FreeFormatFilesAreReadByTheirColumnsAndSouthernPointsWritten() => InCommaCulture(() =>
         {
             string path = Path.GetTempFileName();
             File.WriteAllLines(path, new[] { "   Miami FL" + new string(' ', 34) + "25 49 11  80 16 47.0", " JARVIS ISLAND" + new string(' ', 27) + "-0 02     160 02" });
@@ -64,10 +89,14 @@ namespace VallaTro.Tests
             using (var stream = new FileStream(path, FileMode.Create))
                 new Dataset { Text = "SOUTH", Lat = -(37 + 21 / 60.0), Lon = 140, PosEast = true }.Write(Format.FF1, stream, 10.356, 0, -999, -999);
             Assert.Equal("SOUTH".PadRight(40) + "-37 21  0.00000 140  0  0.00000   10.356", File.ReadAllText(path).TrimEnd('\n'));
-        }
+
+            using (var stream = new FileStream(path, FileMode.Create))
+                new Dataset { Text = "WEST", Lat = 25.5, Lon = -80.5, PosEast = true }.Write(Format.FF1, stream, 10.356, 0, -999, -999);
+            Assert.Equal("WEST".PadRight(40) + " 25 30  0.00000 -80 30  0.00000   10.356", File.ReadAllText(path).TrimEnd('\n'));
+        });
 
         [Fact]
-        public void AnglesAreParsedAndFormatted()
+        public void AnglesAreParsedAndFormatted() => InCommaCulture(() =>
         {
             Assert.Equal("0123000.00000", Utilities.DD2DMS(12.5));
             Assert.Equal(38 + 12 / 60.0 + 34.5 / 3600, Utilities.DMS2DD("N381234.5"), 9);
@@ -76,7 +105,7 @@ namespace VallaTro.Tests
             Assert.Equal(282.5, Utilities.Card2Value("-77 30", 2), 5);
             Assert.Equal(-999, Utilities.Card2Value("95", 1));
             Assert.Equal(-999, Utilities.Card2Value("1 2 3 4", 1));
-        }
+        });
 
         [Fact]
         public void ChannelLevelIsClearedWhenNoSatelliteIsCounted()

@@ -131,7 +131,7 @@ namespace Briraria.Orthometric
 				Console.Write("Error: Latitude below minimum bound\n       Lat = {0}   latMin = {1}\n", xlat, latMin);
 				throw new InvalidProgramException();
 			}
-			if (xlat > latMin + latDelta * (double)latNum)
+			if (xlat > latMax)
 			{
 				Console.Write("Error: Latitude above minimum bound\n       Lat = {0}   latMax = {1}\n", xlat, latMax);
 				throw new InvalidProgramException();
@@ -141,7 +141,7 @@ namespace Briraria.Orthometric
 				Console.Write("Error: Longitude below minimum bound\n       Lon = {0}   lonMin = {1}\n", xlon, lonMin);
 				throw new InvalidProgramException();
 			}
-			if (xlon > lonMin + lonDelta * (double)lonNum)
+			if (xlon > lonMax)
 			{
 				Console.Write("Error: Longitude above minimum bound\n       Lon = {0}   lonMax = {1}\n", xlon, lonMax);
 				throw new InvalidProgramException();
@@ -216,7 +216,7 @@ namespace Briraria.Orthometric
 				Console.Write("Error: Latitude below minimum bound\n       Lat = {0}   latMin = {1}\n", xlat, latMin);
 				throw new InvalidProgramException();
 			}
-			if (xlat > latMin + latDelta * (double)latNum)
+			if (xlat > latMax)
 			{
 				Console.Write("Error: Latitude above minimum bound\n       Lat = {0}   latMax = {1}\n", xlat, latMax);
 				throw new InvalidProgramException();
@@ -226,7 +226,7 @@ namespace Briraria.Orthometric
 				Console.Write("Error: Longitude below minimum bound\n       Lon = {0}   lonMin = {1}\n", xlon, lonMin);
 				throw new InvalidProgramException();
 			}
-			if (xlon > lonMin + lonDelta * (double)lonNum)
+			if (xlon > lonMax)
 			{
 				Console.Write("Error: Longitude above minimum bound\n       Lon = {0}   lonMax = {1}\n", xlon, lonMax);
 				throw new InvalidProgramException();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.IO;
@@ -29,7 +30,7 @@ namespace Briraria.Orthometric
                 LatSec = 99.99999;
                 LonDeg = 99;
                 LonMin = 99;
-                LonSec = 99.9999;
+                LonSec = 99.99999;
             }
             else
             {
@@ -39,21 +40,21 @@ namespace Briraria.Orthometric
                 string lon_dms = Utilities.DD2DMS(PosEast ? Lon : (360 - Lon));
                 Debug.Write("In WriteFF1 lat_dms = {0}  lon_dms = {1}\n", lat_dms, lon_dms);
                 // The slices assume DD2DMS returns degrees in columns 0-2, minutes in 3-4 and
-                // seconds in 5-12; a southern latitude's degrees take a fourth column for the sign.
+                // seconds in 5-12; a negative angle's degrees take a fourth column for the sign.
                 string ilat_deg = lat_dms.Substring(0, lat_dms.Length - 10);
                 string ilat_min = lat_dms.Substring(lat_dms.Length - 10, 2);
                 string ilat_sec = lat_dms.Substring(lat_dms.Length - 8, 8);
-                string ilon_deg = lon_dms.Substring(0, 3);
-                string ilon_min = lon_dms.Substring(3, 2);
-                string ilon_sec = lon_dms.Substring(5, 8);
+                string ilon_deg = lon_dms.Substring(0, lon_dms.Length - 10);
+                string ilon_min = lon_dms.Substring(lon_dms.Length - 10, 2);
+                string ilon_sec = lon_dms.Substring(lon_dms.Length - 8, 8);
                 LatDeg = Convert.ToInt32(ilat_deg);
                 LatMin = Convert.ToInt32(ilat_min);
                 // Seconds pass through single precision, so the last printed decimal of an
                 // eight-character seconds field can shift.
-                LatSec = Convert.ToSingle(ilat_sec);
+                LatSec = Convert.ToSingle(ilat_sec, CultureInfo.InvariantCulture);
                 LonDeg = Convert.ToInt32(ilon_deg);
                 LonMin = Convert.ToInt32(ilon_min);
-                LonSec = Convert.ToSingle(ilon_sec);
+                LonSec = Convert.ToSingle(ilon_sec, CultureInfo.InvariantCulture);
 
                 //handle rounded seconds to 60 seconds
                 if (LatSec + 0.000001 >= 60)
@@ -223,14 +224,14 @@ namespace Briraria.Orthometric
                 vec_data.Text = card.Substring(0, 40);
                 // FF1 has the name in columns 0-39 and numbers after it; FF2 has 32 columns of
                 // numbers and then the name.
-                dval = card.Substring(40).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(n => Convert.ToDouble(n)).ToArray();
+                dval = card.Substring(40).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(n => Convert.ToDouble(n, CultureInfo.InvariantCulture)).ToArray();
             }
 
 
             if (format == Format.FF2)
             {
                 vec_data.Text = card.Substring(32);
-                dval = card.Substring(0, 32).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(n => Convert.ToDouble(n)).ToArray();
+                dval = card.Substring(0, 32).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(n => Convert.ToDouble(n, CultureInfo.InvariantCulture)).ToArray();
             }
 
             // The numbers are split evenly, first half latitude and second half longitude, so 6
@@ -239,8 +240,7 @@ namespace Briraria.Orthometric
             double sign_lat = 1;
             if (dval.Length >= 2)
             {
-                // Only latitude keeps a sign; a negative longitude degree is added as is, so its
-                // minutes and seconds count the wrong way.
+                // A minus sign on the degrees makes the whole latitude or longitude negative.
                 if (card.Substring(format == Format.FF1 ? 40 : 0).TrimStart().StartsWith("-"))
                 {
                     sign_lat = -1;
@@ -259,7 +259,9 @@ namespace Briraria.Orthometric
                 // Example: 38 30 36 gives (36/60 + 30)/60 + 38 = 38.51 degrees.
                 vec_data.Lat = (lat_sec / 60.0 + lat_min) / 60.0 + lat_deg;
                 vec_data.Lat *= sign_lat;
-                vec_data.Lon = (lon_sec / 60.0 + lon_min) / 60.0 + lon_deg;
+                vec_data.Lon = (lon_sec / 60.0 + lon_min) / 60.0 + Math.Abs(lon_deg);
+                if (card.Substring(format == Format.FF1 ? 40 : 0).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[j].StartsWith("-"))
+                    vec_data.Lon *= -1;
             }
             else
             {

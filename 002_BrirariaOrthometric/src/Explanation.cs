@@ -178,7 +178,8 @@ from a Blue Book file:
 
         /// <summary>
         /// Returns false when the user chooses to end the program and true when the user chooses to
-        /// return to the main program. Any other number keeps looping and shows the menu again.
+        /// return to the main program, or false when the input ends. Any other number keeps looping
+        /// and shows the menu again.
         /// </summary>
         public static bool Print()
         {
@@ -187,6 +188,8 @@ from a Blue Book file:
                 System.Console.Write(Which);
 
                 string szLine = System.Console.ReadLine();
+                if (szLine == null)
+                    return false;
 
                 int nWhich = -1;
                 // Non-numeric or empty input redisplays the menu without a message, because

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -201,19 +202,18 @@ namespace Briraria.Orthometric
 		}
 
 		/// <summary>
-		/// Takes the digits after the decimal point from the default ToString text. This depends on
-		/// the current culture using '.' as separator and on no exponent form; e.g. 12.25 gives
-		/// 0.25.
+		/// Takes the digits after the decimal point from the invariant ToString text. This depends
+		/// on no exponent form; e.g. 12.25 gives 0.25.
 		/// </summary>
 		public static double Fractional(double d){
 
-			string str = d.ToString();
+			string str = d.ToString(CultureInfo.InvariantCulture);
 
 			if(str.IndexOf(".") == -1){
 				return 0.0;
 			}
 			else{
-				return Convert.ToDouble("0."+str.Split('.')[1]);
+				return Convert.ToDouble("0."+str.Split('.')[1], CultureInfo.InvariantCulture);
 			}
 		}
 
@@ -289,7 +289,7 @@ namespace Briraria.Orthometric
 
 			int degree = Convert.ToInt32(deg_str);
 			minute = Convert.ToInt32(min_str);
-			second = Convert.ToDouble(sec_str);
+			second = Convert.ToDouble(sec_str, CultureInfo.InvariantCulture);
 
 			return ( degree + minute / 60.0 + second / 3600.0 );
 		}
@@ -748,7 +748,7 @@ namespace Briraria.Orthometric
 		/// </summary>
 		public static string Format(this double d, int width, int precision, bool padLeft = true) {
 
-			string df = d.ToString("F" + precision.ToString());
+			string df = d.ToString("F" + precision.ToString(), CultureInfo.InvariantCulture);
 
 			if(df.Length >= width)
 				return df;
