@@ -259,5 +259,14 @@ namespace VallaTro.Tests
             Assert.Equal(4, data.GpsSatsInView);
             Assert.Equal(2, data.GpsSatsUsed);
         }
+
+        [Fact]
+        public void BeidouTakesTheGnssIdOfItsFirmwareVersion()
+        {
+            Assert.Equal(BrirariaSatelliteSystem.Beidou, SatelliteService.GetBrirariaSatelliteSystems("6.0Aa01D", "N/A")[4]);
+            var older = SatelliteService.GetBrirariaSatelliteSystems("6.04S0", "N/A");
+            Assert.Equal(BrirariaSatelliteSystem.Beidou, older[5]);
+            Assert.False(older.ContainsKey(4));
+        }
     }
 }

@@ -1,6 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
 using NtripCaster;
@@ -28,6 +32,21 @@ namespace VallaTro.Tests
             page.SelectedMountpoint = new Models.NTrip.Mountpoint { MountPointName = mountpoint };
             page.IsStaticGga = false;
             page.StateService.NTripNotification = null;
+            return page;
+        }
+
+        /// <summary>
+        /// The caster stand-in over TLS, with the certificate the test build makes and trusts.
+        /// </summary>
+        private static Caster TlsCaster() => new Caster(0, "MOUNT1", "user", "secret", Corrections,
+            new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "obj", "caster.pfx"), "caster"));
+
+        private static DifferentialViewModel HttpsPage(int port, string password = "secret", string mountpoint = "MOUNT1")
+        {
+            DifferentialViewModel page = Page(null, password, mountpoint);
+            page.ProtocolType = NtripProtocolType.HTTPS;
+            page.Host = "localhost";
+            page.Port = port;
             return page;
         }
 
@@ -123,6 +142,63 @@ namespace VallaTro.Tests
             DifferentialViewModel none = Page(null);
             await none.Start();
             Assert.Contains(none.StateService.NTripNotification, new NTripNotification?[] { NTripNotification.ConnectionError, NTripNotification.ConnectionTimeout });
+        }
+
+        [Fact]
+        public async Task HttpsCasterListsMountpointsAndItsRefusalsAndHangUpsAreReported()
+        {
+            using (var receiver = new ReceiverStandIn())
+            using (Caster caster = TlsCaster())
+            {
+                DifferentialViewModel page = HttpsPage(caster.Port);
+                await page.LoadMountpoints();
+                Assert.Equal("MOUNT1", page.Mountpoints.Single().MountPointName);
+
+                await receiver.Connect();
+                receiver.Send("GPGGA,101500.00,4712.00000,N,01130.00000,E,4,08,0.9,500.0,M,47.0,M,2.0,0001");
+                foreach (var refusal in new[] { Tuple.Create("wrong", "MOUNT1", NTripNotification.AuthError), Tuple.Create("secret", "NOWHERE", NTripNotification.ArgumentError) })
+                {
+                    page = HttpsPage(caster.Port, refusal.Item1, refusal.Item2);
+                    var reported = new List<NTripNotification?>();
+                    System.ComponentModel.PropertyChangedEventHandler record = (s, e) =>
+                    {
+                        if (e.PropertyName == nameof(page.StateService.NTripNotification))
+                            reported.Add(page.StateService.NTripNotification);
+                    };
+                    page.StateService.PropertyChanged += record;
+                    await page.Start();
+                    Assert.True(Locator.WaitFor(() => reported.Contains(refusal.Item3)));
+                    Thread.Sleep(500);
+                    page.StateService.PropertyChanged -= record;
+                    Assert.Equal(refusal.Item3, reported.Last());
+                    Assert.Empty(receiver.ReceivedBytes);
+                    page.StopCommand.Execute(null);
+                }
+            }
+
+            var hangUp = new TcpListener(IPAddress.Loopback, 0);
+            hangUp.Start();
+            _ = Task.Run(() =>
+            {
+                while (true)
+                    hangUp.AcceptTcpClient().Close();
+            });
+            try
+            {
+                DifferentialViewModel page = HttpsPage(((IPEndPoint)hangUp.LocalEndpoint).Port);
+                await page.LoadMountpoints();
+                Assert.Empty(page.Mountpoints);
+                Assert.Equal(NTripNotification.TimeoutError, page.StateService.NTripNotification);
+
+                page.StateService.NTripNotification = null;
+                await page.Start();
+                Assert.Equal(NTripNotification.ConnectionError, page.StateService.NTripNotification);
+                Assert.Equal(NTripServiceStatus.Disabled, page.StateService.NTripServiceStatus);
+            }
+            finally
+            {
+                hangUp.Stop();
+            }
         }
     }
 }

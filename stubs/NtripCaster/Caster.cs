@@ -1,13 +1,17 @@
-// Stand-in for an NTRIP caster (version 1 over plain TCP) on this machine. A request without a
-// mountpoint, or for an unknown one, gets the source table; a known mountpoint with a wrong user
-// or password gets 401; a known one with the right credentials gets "ICY 200 OK", then the bytes
-// of the corrections file once the client has sent its first GGA line. Every GGA line received is
+// Stand-in for an NTRIP caster on this machine: version 1 over plain TCP, or version 2 over TLS when
+// it is given a certificate. A request without a mountpoint, or for an unknown one, gets the source
+// table; a known mountpoint with a wrong user or password gets 401; a known one with the right
+// credentials gets "ICY 200 OK" (version 2: "HTTP/1.1 200 OK" with gnss/data), then the bytes of
+// the corrections file once the client has sent its first GGA line. Every GGA line received is
 // recorded.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 
@@ -19,10 +23,12 @@ namespace NtripCaster
         private readonly string _mountpoint;
         private readonly string _credentials;
         private readonly byte[] _corrections;
+        private readonly X509Certificate2 _certificate;
         private readonly List<string> _ggaLines = new List<string>();
 
-        public Caster(int port, string mountpoint, string user, string password, byte[] corrections)
+        public Caster(int port, string mountpoint, string user, string password, byte[] corrections, X509Certificate2 certificate = null)
         {
+            _certificate = certificate;
             _mountpoint = mountpoint;
             _credentials = Convert.ToBase64String(Encoding.ASCII.GetBytes(user + ":" + password));
             _corrections = corrections;
@@ -42,10 +48,11 @@ namespace NtripCaster
         {
             if (args.Length < 5)
             {
-                Console.WriteLine("Usage: NtripCaster.exe PORT MOUNTPOINT USER PASSWORD CORRECTIONS_FILE");
+                Console.WriteLine("Usage: NtripCaster.exe PORT MOUNTPOINT USER PASSWORD CORRECTIONS_FILE [PKCS12_FILE PASSWORD]");
                 return;
             }
-            using (var caster = new Caster(int.Parse(args[0]), args[1], args[2], args[3], File.ReadAllBytes(args[4])))
+            X509Certificate2 certificate = args.Length > 6 ? new X509Certificate2(args[5], args[6]) : null;
+            using (var caster = new Caster(int.Parse(args[0]), args[1], args[2], args[3], File.ReadAllBytes(args[4]), certificate))
             {
                 Console.WriteLine("Caster listening on 127.0.0.1:{0}, mountpoint {1}; Ctrl+C ends it", caster.Port, args[1]);
                 Thread.Sleep(Timeout.Infinite);
@@ -73,10 +80,11 @@ namespace NtripCaster
         private void Serve(TcpClient client)
         {
             using (client)
-            using (NetworkStream stream = client.GetStream())
+            using (Stream stream = _certificate == null ? (Stream)client.GetStream() : new SslStream(client.GetStream()))
             {
                 try
                 {
+                    (stream as SslStream)?.AuthenticateAsServer(_certificate);
                     var reader = new StreamReader(stream, Encoding.ASCII);
                     string mountpoint = reader.ReadLine().Split(' ')[1].TrimStart('/');
                     string authorization = null;
@@ -87,7 +95,7 @@ namespace NtripCaster
 
                     if (mountpoint != _mountpoint)
                     {
-                        Send(stream, "SOURCETABLE 200 OK\r\nContent-Type: text/plain\r\n\r\n"
+                        Send(stream, (_certificate == null ? "SOURCETABLE 200 OK\r\nContent-Type: text/plain" : "HTTP/1.1 200 OK\r\nContent-Type: gnss/sourcetable") + "\r\n\r\n"
                             + "STR;" + _mountpoint + ";" + _mountpoint + ";RTCM 3.2;1004(1),1012(1);2;GPS+GLO;SNIP;SWE;57.70;11.97;1;0;sNTRIP;none;B;N;0;\r\n"
                             + "ENDSOURCETABLE\r\n");
                         return;
@@ -98,7 +106,7 @@ namespace NtripCaster
                         return;
                     }
 
-                    Send(stream, "ICY 200 OK\r\n\r\n");
+                    Send(stream, _certificate == null ? "ICY 200 OK\r\n\r\n" : "HTTP/1.1 200 OK\r\nContent-Type: gnss/data\r\n\r\n");
                     var gga = new Thread(() => ReadGga(reader)) { IsBackground = true };
                     gga.Start();
                     while (GgaLines.Count == 0 && gga.IsAlive)
@@ -111,6 +119,9 @@ namespace NtripCaster
                     gga.Join();
                 }
                 catch (IOException)
+                {
+                }
+                catch (AuthenticationException)
                 {
                 }
                 catch (NullReferenceException)
@@ -134,7 +145,7 @@ namespace NtripCaster
             }
         }
 
-        private static void Send(NetworkStream stream, string text)
+        private static void Send(Stream stream, string text)
         {
             byte[] bytes = Encoding.ASCII.GetBytes(text);
             stream.Write(bytes, 0, bytes.Length);

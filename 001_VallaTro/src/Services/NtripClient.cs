@@ -39,8 +39,8 @@ namespace VallaTro.Services
         private          Socket                _socket;
         private          _Timer                _socketWatcher;
         /// <summary>
-        /// Counts watcher ticks since the last received data. It is reset to zero in both receive
-        /// callbacks.
+        /// Counts watcher ticks since the last received data. It is reset to zero when a stream
+        /// starts and in both receive callbacks.
         /// </summary>
         private          int                   _socketWatcherTicks = 0;
         private          NtripClientStatus     _currentStatus;
@@ -163,7 +163,7 @@ namespace VallaTro.Services
                 return ParseResponse(responseData);
             }
 
-            catch (SocketException)
+            catch (Exception e) when (e is SocketException || e is IOException)
             {
                 HandleSocketError(NTripNotification.TimeoutError);
                 Close();
@@ -286,10 +286,11 @@ namespace VallaTro.Services
                     // failure of the handshake is only known later, in ProcessStartingStatus.
                     _stateService.NTripServiceStatus = NTripServiceStatus.Enabled;
 
+                    _socketWatcherTicks = 0;
                     _socketWatcher.Start();
                 }
 
-                catch (SocketException)
+                catch (Exception e) when (e is SocketException || e is IOException)
                 {
                     HandleSocketError(NTripNotification.ConnectionError);
                 }
@@ -549,9 +550,11 @@ namespace VallaTro.Services
                     }
                 }
 
-                // The next read is issued even for a 0-byte read. Reaching the end of the stream
-                // then keeps reading until the watcher or an error closes the connection.
-                WaitForData(_sslStream);
+                // The next read is issued even for a 0-byte read, unless an error handled above
+                // closed the stream. Reaching the end of the stream then keeps reading until the
+                // watcher or an error closes the connection.
+                if (_sslStream.CanRead)
+                    WaitForData(_sslStream);
             }
 
             catch (Exception)
@@ -665,9 +668,13 @@ namespace VallaTro.Services
             }
         }
 
+        /// <summary>
+        /// Over HTTPS a version 2 caster answers a mountpoint it does not accept with "HTTP/1.1 200 OK"
+        /// too, but with its source table as gnss/sourcetable content.
+        /// </summary>
         private bool IsIcyResponse(string response)
         {
-            return response.StartsWith(_protocolType != NtripProtocolType.HTTPS ? "ICY 200 OK" : "HTTP/1.1 200 OK");
+            return response.StartsWith(_protocolType != NtripProtocolType.HTTPS ? "ICY 200 OK" : "HTTP/1.1 200 OK") && response.IndexOf("gnss/sourcetable", StringComparison.OrdinalIgnoreCase) < 0;
         }
 
         /// <summary>

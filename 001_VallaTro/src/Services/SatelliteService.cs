@@ -225,7 +225,7 @@ namespace VallaTro.Services
             {
                 return 3; // BD777D
             }
-            else if (firmware != "N/A" && firmware.GetHashCode() > "6.0Aa01".GetHashCode()) //BX992B version "6.04S0". BX992B Version "6.0Aa01D"
+            else if (firmware != "N/A" && string.CompareOrdinal(firmware, "6.0Aa01") > 0) //BX992B version "6.04S0". BX992B Version "6.0Aa01D"
             {
                 return 4; // GB61B1
             }
