@@ -125,6 +125,7 @@ namespace VallaTro.Tests
             };
             Func<bool> appWrites = () => Task.Run(() => parser.ParseLine(Gga())).Wait(5000);
 
+            Directory.CreateDirectory(UTCTimeSync.SyncFolder);
             using (new Mutex(false, "BRIRARIASyncMutex"))
             {
                 File.WriteAllLines(SyncFile, new[] { "MDEy", "MDEy" });
