@@ -13,7 +13,7 @@ using Xunit;
 namespace VallaTro.Tests
 {
     /// <summary>
-    /// UTCTimeSync's sync.dat read by 003's service run under mono-service with the clock stand-in.
+    /// UTCTimeSync's sync.dat read by DrataTec's service run under mono-service with the clock stand-in.
     /// </summary>
     public class ClockSyncTests
     {

@@ -19,7 +19,7 @@ using Xunit;
 namespace VallaTro.Tests
 {
     /// <summary>
-    /// 001's jobs that need no receiver data, through the locator's own instances.
+    /// The app's jobs that need no receiver data, through the locator's own instances.
     /// </summary>
     public class LocatorTests
     {

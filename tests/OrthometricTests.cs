@@ -8,7 +8,7 @@ using Xunit;
 namespace VallaTro.Tests
 {
     /// <summary>
-    /// Geoid heights through 001's OrthometricProvider and through 002's console program.
+    /// Geoid heights through the app's OrthometricProvider and through BrirariaOrthometric's console program.
     /// </summary>
     public class OrthometricTests
     {

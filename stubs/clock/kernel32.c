@@ -1,5 +1,5 @@
 /*
- * Stand-in for the Windows system clock: kernel32's SetSystemTime, which 003's service calls.
+ * Stand-in for the Windows system clock: kernel32's SetSystemTime, which DrataTec's service calls.
  * Built as libkernel32.so, Mono loads it for "kernel32.dll". It records the UTC time it is asked
  * to set, one line a call, in the file named by CLOCK_STANDIN_LOG (clock-standin.log in the
  * working folder when unset), and changes nothing.
