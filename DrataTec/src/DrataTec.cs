@@ -165,15 +165,14 @@ namespace DrataTec
             {
                  using (StreamWriter sw = new StreamWriter(fullPath+"2", false, System.Text.Encoding.ASCII))
                 {
-                    bool createdNew;
-                    mutex = new Mutex(false, "BRIRARIASyncMutex", out createdNew);
+                    mutex = new Mutex(false, "BRIRARIASyncMutex");
                     mutex.WaitOne();
-                    var z = Convert.ToBase64String(ConvertStringToByteArray(lastDate));
-                    z = EncryptOrDecrypt(z.ToString(), "SYNC_KEY_PLACEHOLDER");
+                    var encoded = Convert.ToBase64String(ConvertStringToByteArray(lastDate));
+                    encoded = EncryptOrDecrypt(encoded, "SYNC_KEY_PLACEHOLDER");
 
-                    z = Convert.ToBase64String(ConvertStringToByteArray(z));
+                    encoded = Convert.ToBase64String(ConvertStringToByteArray(encoded));
 
-                    sw.WriteLine(z);
+                    sw.WriteLine(encoded);
                     sw.Flush();
                     mutex.ReleaseMutex();
                     mutex.Dispose();
@@ -191,12 +190,11 @@ namespace DrataTec
         }
 
         private static long TexttoLong(string szNumber) {
-            long num1;
-            long num2 = 0;
-            if (long.TryParse(szNumber, out num1)) {
-                num2 = Convert.ToInt16(szNumber); ;
+            long number = 0;
+            if (long.TryParse(szNumber, out _)) {
+                number = Convert.ToInt16(szNumber);
             }
-            return num2;
+            return number;
         }
 
         private static string EncryptOrDecrypt(string text, string key)
@@ -207,7 +205,7 @@ namespace DrataTec
 
             var result = new System.Text.StringBuilder();
             for (var c = 0; c < text.Length; c++)
-                result.Append((char)((uint)text[c] ^ key[c % key.Length]));
+                result.Append((char)(text[c] ^ key[c % key.Length]));
 
             return result.ToString();
         }
