@@ -68,7 +68,7 @@ namespace ChannelControl
                 nameof( SnrLevel ),
                 typeof( string ),
                 typeof( SnrChannelItemControl ),
-                new FrameworkPropertyMetadata( "", FreqHandler ) );
+                new FrameworkPropertyMetadata( "", LevelHandler ) );
 
         public string SnrLevel
         {
@@ -82,7 +82,7 @@ namespace ChannelControl
         /// only on a change, so a new item with the default empty level keeps Opacity 1.0 until a
         /// level is assigned.
         /// </summary>
-        private static void FreqHandler( DependencyObject obj, DependencyPropertyChangedEventArgs args )
+        private static void LevelHandler( DependencyObject obj, DependencyPropertyChangedEventArgs args )
         {
             var instance = obj as SnrChannelItemControl;
 

@@ -73,7 +73,7 @@ namespace ChannelControl
                 nameof( SnrLevel ),
                 typeof( string ),
                 typeof( SnrControl ),
-                new FrameworkPropertyMetadata( "", FreqHandler ) );
+                new FrameworkPropertyMetadata( "", LevelHandler ) );
 
         public string SnrLevel
         {
@@ -87,7 +87,7 @@ namespace ChannelControl
         /// CellColor at 0.5. Any other level, including empty or null, leaves every cell unlit and
         /// halves the opacity of the whole control.
         /// </summary>
-        private static void FreqHandler( DependencyObject obj, DependencyPropertyChangedEventArgs args )
+        private static void LevelHandler( DependencyObject obj, DependencyPropertyChangedEventArgs args )
         {
             var instance = obj as SnrControl;
 
