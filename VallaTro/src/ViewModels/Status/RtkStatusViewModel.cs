@@ -17,15 +17,6 @@ namespace VallaTro.ViewModels.Status
         private BluetoothService _bluetoothService;
         private UsbService _usbService;
 
-        private uint Ox1 = uint.Parse("1", System.Globalization.NumberStyles.HexNumber);
-        private uint Ox2 = uint.Parse("2", System.Globalization.NumberStyles.HexNumber);
-        private uint Ox4 = uint.Parse("4", System.Globalization.NumberStyles.HexNumber);
-        private uint Ox8 = uint.Parse("8", System.Globalization.NumberStyles.HexNumber);
-        private uint Ox10 = uint.Parse("10", System.Globalization.NumberStyles.HexNumber);
-        private uint Ox20 = uint.Parse("20", System.Globalization.NumberStyles.HexNumber);
-        private uint Ox40 = uint.Parse("40", System.Globalization.NumberStyles.HexNumber);
-        private uint Ox80 = uint.Parse("80", System.Globalization.NumberStyles.HexNumber);
-        private uint Ox100 = uint.Parse("100", System.Globalization.NumberStyles.HexNumber);
 
 
         public SnrChannelViewModel GpsL1Channel { get; set; } = new SnrChannelViewModel() { ChannelSats = "0", ChannelTitle = "L1" };
@@ -61,9 +52,9 @@ namespace VallaTro.ViewModels.Status
 
         public SnrChannelViewModel IrnssL5Channel { get; set; } = new SnrChannelViewModel() { ChannelSats = "0", ChannelTitle = "L5" };
 
-        public RtkStatusViewModel(DataProvider _data, StateService stateService, BluetoothService bluetoothService, UsbService usbService)
+        public RtkStatusViewModel(DataProvider data, StateService stateService, BluetoothService bluetoothService, UsbService usbService)
         {
-            Data = _data;
+            Data = data;
             StateService = stateService;
             _bluetoothService = bluetoothService;
             _usbService = usbService;
@@ -72,7 +63,7 @@ namespace VallaTro.ViewModels.Status
             // detached in this class. Because of that, the services keep this view model alive for
             // as long as they exist.
             StateService.PropertyChanged += StateServiceOnPropertyChanged;
-            Data.PropertyChanged += ChannnelsPropertyChanged;
+            Data.PropertyChanged += ChannelsPropertyChanged;
 
             // This fills in every column and band with its empty value, so the view never binds to
             // null strings at first display.
@@ -513,7 +504,7 @@ namespace VallaTro.ViewModels.Status
         }
 
         /// <summary>
-        /// IRNSS L5 is reset in SetDefaultValues, but none of the loops in ChannnelsPropertyChanged
+        /// IRNSS L5 is reset in SetDefaultValues, but none of the loops in ChannelsPropertyChanged
         /// update it.
         /// </summary>
         public ObservableCollection<SnrChannelViewModel> IrnssChannelViewModels
@@ -649,7 +640,7 @@ namespace VallaTro.ViewModels.Status
         /// This handles two separate notifications from Data. "Channels" rebuilds the per-band
         /// signal figures, and "AccStat" repaints the warning rows. The two paths share no state.
         /// </summary>
-        private void ChannnelsPropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void ChannelsPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "Channels")
             {
@@ -808,26 +799,26 @@ namespace VallaTro.ViewModels.Status
                 // Data.AccStat must hold a hexadecimal string, with or without leading zeros but
                 // without a "0x" prefix; uint.Parse throws on null, on other text, and on values
                 // above FFFFFFFF. For example, "A" parses to 10, which HasFlag then tests bit by
-                // bit against the Hex members.
-                var flags = (Hex)uint.Parse(Data.AccStat, System.Globalization.NumberStyles.HexNumber);
+                // bit against the AccStatFlags members.
+                var flags = (AccStatFlags)uint.Parse(Data.AccStat, System.Globalization.NumberStyles.HexNumber);
 
 
                 // Each warning row owns one flag, and rows are only ever turned red here, never
                 // back to grey. That is why all ten rows are reset to grey first: a condition that
                 // clears in a later report then drops out of the display.
-                if (flags.HasFlag(Hex.RTKCompromissed)) Row10Color = "#FF3B30";
-                if (flags.HasFlag(Hex.RTKRecentlySolved)) Row9Color = "#FF3B30";
-                if (flags.HasFlag(Hex.NotInRTK)) Row8Color = "#FF3B30";
-                if (flags.HasFlag(Hex.PoorL1SNRs)) Row7Color = "#FF3B30";
-                if (flags.HasFlag(Hex.FewerThat6L1)) Row6Color = "#FF3B30";
-                if (flags.HasFlag(Hex.PoorHDOP)) Row5Color = "#FF3B30";
-                if (flags.HasFlag(Hex.PoorHRMS)) Row4Color = "#FF3B30";
-                if (flags.HasFlag(Hex.DiffMessageProblems)) Row3Color = "#FF3B30";
-                if (flags.HasFlag(Hex.NoDiff)) Row2Color = "#FF3B30";
+                if (flags.HasFlag(AccStatFlags.RTKCompromissed)) Row10Color = "#FF3B30";
+                if (flags.HasFlag(AccStatFlags.RTKRecentlySolved)) Row9Color = "#FF3B30";
+                if (flags.HasFlag(AccStatFlags.NotInRTK)) Row8Color = "#FF3B30";
+                if (flags.HasFlag(AccStatFlags.PoorL1SNRs)) Row7Color = "#FF3B30";
+                if (flags.HasFlag(AccStatFlags.FewerThat6L1)) Row6Color = "#FF3B30";
+                if (flags.HasFlag(AccStatFlags.PoorHDOP)) Row5Color = "#FF3B30";
+                if (flags.HasFlag(AccStatFlags.PoorHRMS)) Row4Color = "#FF3B30";
+                if (flags.HasFlag(AccStatFlags.DiffMessageProblems)) Row3Color = "#FF3B30";
+                if (flags.HasFlag(AccStatFlags.NoDiff)) Row2Color = "#FF3B30";
                 // The first row turns red only when its flag is set and the differential source is
                 // one of the listed correction formats. With any other Data.Receiving value, that
                 // row stays grey even if the flag is set.
-                if (flags.HasFlag(Hex.SafeRtk) && (Data.Receiving == "RTCM3" || Data.Receiving == "CMR" ||
+                if (flags.HasFlag(AccStatFlags.SafeRtk) && (Data.Receiving == "RTCM3" || Data.Receiving == "CMR" ||
                                                    Data.Receiving == "CMR+" || Data.Receiving == "ROX" ||
                                                    Data.Receiving == "DFX" || Data.Receiving == "RTCM2" ||
                                                    Data.Receiving == "RTCM_23")) Row1Color = "#FF3B30";
