@@ -748,27 +748,24 @@ namespace VallaTro.Services
             if (data[data.Length - 1] != '\n')
                 data += "\r\n";
 
-            var request = data;
-            var market = Encoding.ASCII.GetBytes(request);
+            var packet = Encoding.ASCII.GetBytes(data);
 
             if (_protocolType == NtripProtocolType.HTTP)
-                _socket.Send(market);
+                _socket.Send(packet);
 
             if (_protocolType == NtripProtocolType.HTTPS)
             {
-                _sslStream.Write(market, 0, market.Length);
+                _sslStream.Write(packet, 0, packet.Length);
             }
         }
 
         private string ToBase64(string str)
         {
-            var enc = Encoding.ASCII;
-            var bts = new byte[enc.GetByteCount(str)];
             // A username or password with non-ASCII characters is sent with those characters
             // replaced by '?'.
-            bts = enc.GetBytes(str);
+            var bytes = Encoding.ASCII.GetBytes(str);
 
-            return Convert.ToBase64String(bts, 0, bts.Length);
+            return Convert.ToBase64String(bytes, 0, bytes.Length);
         }
 
         /// <summary>

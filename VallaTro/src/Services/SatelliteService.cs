@@ -25,7 +25,7 @@ namespace VallaTro.Services
             // The indexer initializer assigns instead of adding, so the Beidou entry, written
             // last, takes over any key it shares with an earlier entry. For example, ID 3 maps to
             // Beidou and Galileo is dropped.
-            Dictionary<int, BrirariaSatelliteSystem> dict = new Dictionary<int, BrirariaSatelliteSystem>
+            return new Dictionary<int, BrirariaSatelliteSystem>
             {
                 [1] = BrirariaSatelliteSystem.Gps,
                 [2] = BrirariaSatelliteSystem.Glonass,
@@ -33,7 +33,6 @@ namespace VallaTro.Services
                 [6] = BrirariaSatelliteSystem.Qzss,
                 [GetBeidouGnssId(firmware, serialNumber)] = BrirariaSatelliteSystem.Beidou
             };
-            return dict;
         }
 
         /// <summary>
@@ -171,7 +170,7 @@ namespace VallaTro.Services
         /// <param name="message">New satellites</param>
         public static void UpdateBeidou(DataProvider data, UnknownMessage message)
         {
-            Gbgsv newInfo = new Models.NmeaMessages.Gbgsv(message);
+            Gbgsv newInfo = new Gbgsv(message);
             data.BeidouSatsInView = newInfo.SVsInView;
             data.BeidouSatellites = MergeSats(data, data.BeidouSatellites, newInfo.SVs, BrirariaSatelliteSystem.Beidou);
             data.BeidouSatsUsed = data.BeidouSatellites.Count(s => s.Opacity == 1 && s.SignalToNoiseRatio >= 0); //Beidou satellites used
@@ -197,7 +196,7 @@ namespace VallaTro.Services
         /// <param name="message">New satellites</param>
         public static void UpdateQzss(DataProvider data, UnknownMessage message)
         {
-            Gqgsv newInfo = new Models.NmeaMessages.Gqgsv(message);
+            Gqgsv newInfo = new Gqgsv(message);
             data.QzssSatsInView = newInfo.SVsInView;
             data.QzssSatellites = MergeSats(data, data.QzssSatellites, newInfo.SVs, BrirariaSatelliteSystem.Qzss);
             data.QzssSatsUsed = data.QzssSatellites.Count(s => s.Opacity == 1 && s.SignalToNoiseRatio >= 0); //Qzss satellites used

@@ -647,10 +647,10 @@ namespace VallaTro.ViewModels
             if(def3DRmsLimit == null)return;
             Selected_3DRmsLimit = def3DRmsLimit;
 
-            var defpPdopMask = PdopMasks.FirstOrDefault(x => x.DisplayName == "Off");
+            var defPdopMask = PdopMasks.FirstOrDefault(x => x.DisplayName == "Off");
             
-            if(defpPdopMask == null)return;
-            SelectedPdopMask = defpPdopMask;
+            if(defPdopMask == null)return;
+            SelectedPdopMask = defPdopMask;
 
             var defNumberOfSats = NumberOfSats.FirstOrDefault(x => x.DisplayName == "Off");
             
@@ -745,10 +745,10 @@ namespace VallaTro.ViewModels
                     if(def3DRmsLimit == null)return;
                     Selected_3DRmsLimit = def3DRmsLimit;
         
-                    var defpPdopMask = PdopMasks.FirstOrDefault(x => (int) x.Value == preset.PreSetSettings.PDOP_Mask);
+                    var defPdopMask = PdopMasks.FirstOrDefault(x => (int) x.Value == preset.PreSetSettings.PDOP_Mask);
             
-                    if(defpPdopMask == null)return;
-                    SelectedPdopMask = defpPdopMask;
+                    if(defPdopMask == null)return;
+                    SelectedPdopMask = defPdopMask;
         
                     var defNumberOfSats = NumberOfSats.FirstOrDefault(x => (int) x.Value == preset.PreSetSettings.SatsNumber);
             

@@ -18,10 +18,10 @@ namespace VallaTro.ViewModels
         public DataProvider Data { get; set; }
 
 
-        public StatusViewModel(StateService _stateService, DataProvider _dataProvider)
+        public StatusViewModel(StateService stateService, DataProvider dataProvider)
         {
-            StateService = _stateService;
-            Data = _dataProvider;
+            StateService = stateService;
+            Data = dataProvider;
         }
 
         #region Commands

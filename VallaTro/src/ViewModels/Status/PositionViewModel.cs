@@ -13,7 +13,7 @@ namespace VallaTro.ViewModels.Status
     public class PositionViewModel : ViewModelBase
     {
         private const float SETTING_OFF = 0f;
-        private System.Globalization.CultureInfo CULTURE;
+        private CultureInfo CULTURE;
         public readonly AlarmSettings Settings;
         private AlarmNotificationService _notificationService;
 
@@ -100,14 +100,14 @@ namespace VallaTro.ViewModels.Status
 
         public StateService StateService { get; set; }
 
-        public PositionViewModel(DataProvider _data, StateService stateService)
+        public PositionViewModel(DataProvider data, StateService stateService)
         {
             Settings = CommonServiceLocator.ServiceLocator.Current.GetInstance<AlarmSettings>();
             _notificationService = CommonServiceLocator.ServiceLocator.Current.GetInstance<AlarmNotificationService>();
 
             CULTURE = new CultureInfo("sv-SE");
 
-            Data = _data;
+            Data = data;
 
             StateService = stateService;
 
@@ -230,13 +230,13 @@ namespace VallaTro.ViewModels.Status
                     return true;
 
                 case DifferentialType.Any_DGNSS: // Any DGxNSS
-                    return rtk == DiffStatus.DgpsFix || rtk == DiffStatus.FloatRtk || rtk == DiffStatus.Rtk ? true : false;
+                    return rtk == DiffStatus.DgpsFix || rtk == DiffStatus.FloatRtk || rtk == DiffStatus.Rtk;
 
                 case DifferentialType.RTK_FixedOrFloat: // RTK Fixed or Float
-                    return rtk == DiffStatus.FloatRtk || rtk == DiffStatus.Rtk ? true : false;
+                    return rtk == DiffStatus.FloatRtk || rtk == DiffStatus.Rtk;
 
                 case DifferentialType.RTK_Fixed: // RTK Fixed
-                    return rtk == DiffStatus.Rtk ? true : false;
+                    return rtk == DiffStatus.Rtk;
             }
             // A setting value that is not listed in the switch counts as an unmet requirement.
             return false;
