@@ -96,10 +96,10 @@ namespace Briraria.Orthometric
 		/// Opens a new stream on each call and replaces the handle. The caller owns the returned
 		/// reader, and disposing it closes that stream.
 		/// </summary>
-		public BinaryReader GetBinaryReader(int v, SeekOrigin O = SeekOrigin.Begin)
+		public BinaryReader GetBinaryReader(int offset, SeekOrigin origin = SeekOrigin.Begin)
 		{
 			this.handle = new FileStream(this.path, FileMode.Open, FileAccess.Read);
-			this.handle.Seek(v, O);
+			this.handle.Seek(offset, origin);
 			return new BinaryReader(this.handle);
 		}
 
@@ -124,8 +124,8 @@ namespace Briraria.Orthometric
 			int latNum = this.Header.LatNum;
 			int lonNum = this.Header.LonNum;
 			int iKind = this.Header.IKind;
-			double latMax = latMin + latDelta * (double)(latNum - 1);
-			double lonMax = lonMin + lonDelta * (double)(lonNum - 1);
+			double latMax = latMin + latDelta * (latNum - 1);
+			double lonMax = lonMin + lonDelta * (lonNum - 1);
 			if (xlat < latMin)
 			{
 				Console.Write("Error: Latitude below minimum bound\n       Lat = {0}   latMin = {1}\n", xlat, latMin);
@@ -151,8 +151,8 @@ namespace Briraria.Orthometric
 			double d_col = (xlon - lonMin) / lonDelta;
 			int i_row = (int)Math.Floor(d_row);
 			int i_col = (int)Math.Floor(d_col);
-			double i_lat = latMin + latDelta * (double)i_row;
-			double i_lon = lonMin + lonDelta * (double)i_col;
+			double i_lat = latMin + latDelta * i_row;
+			double i_lon = lonMin + lonDelta * i_col;
 			// A point within 0.0001 degrees of the grid node below and to the left of it takes
 			// that node's value directly, with no interpolation.
 			if (Math.Abs(xlat - i_lat) <= 0.0001 && Math.Abs(xlon - i_lon) <= 0.0001)
@@ -169,7 +169,7 @@ namespace Briraria.Orthometric
 						num = EdianFlip.FlipBytes(num);
 					}
 
-					return (double)num;
+					return num;
 				}
 			}
 
@@ -190,7 +190,7 @@ namespace Briraria.Orthometric
 			{
 				pts = extract(i_row, i_col, 2, 2);
 			}
-			return Utilities.IDWInterop(xlat, xlon, pts.ToArray());
+			return Utilities.IDWInterpolate(xlat, xlon, pts.ToArray());
 
 		}
 
@@ -209,8 +209,8 @@ namespace Briraria.Orthometric
 			int latNum = this.Header.LatNum;
 			int lonNum = this.Header.LonNum;
 			int iKind = this.Header.IKind;
-			double latMax = latMin + latDelta * (double)(latNum - 1);
-			double lonMax = lonMin + lonDelta * (double)(lonNum - 1);
+			double latMax = latMin + latDelta * (latNum - 1);
+			double lonMax = lonMin + lonDelta * (lonNum - 1);
 			if (xlat < latMin)
 			{
 				Console.Write("Error: Latitude below minimum bound\n       Lat = {0}   latMin = {1}\n", xlat, latMin);
@@ -238,8 +238,8 @@ namespace Briraria.Orthometric
 			double d_col = (xlon - lonMin) / lonDelta;
 			int i_row = (int)Math.Floor(d_row);
 			int i_col = (int)Math.Floor(d_col);
-			double i_lat = latMin + latDelta * (double)i_row;
-			double i_lon = lonMin + lonDelta * (double)i_col;
+			double i_lat = latMin + latDelta * i_row;
+			double i_lon = lonMin + lonDelta * i_col;
 			if (Math.Abs(xlat - i_lat) <= 0.0001 && Math.Abs(xlon - i_lon) <= 0.0001)
 			{
 				float num = 0.0f;
@@ -292,7 +292,7 @@ namespace Briraria.Orthometric
 			for (int row = 0; row < numrows; row++)
 			{
 				int irow = startrow + row;
-				double lat = latMin + latDelta * (double)irow;
+				double lat = latMin + latDelta * irow;
 				int offset = 44 + 4 * (irow * lonNum + startcol);
 
 				// One reader per row is enough, because a row's numcols values are contiguous and
@@ -302,7 +302,7 @@ namespace Briraria.Orthometric
 					for (int col = 0; col < numcols; col++)
 					{
 						int icol = startcol + col;
-						double lon = lonMin + lonDelta * (double)icol;
+						double lon = lonMin + lonDelta * icol;
 						float num = bin.ReadSingle();
 						if (iKind != 1)
 						{
@@ -327,10 +327,9 @@ namespace Briraria.Orthometric
 		{
 			get
 			{
-				int p = (int)Environment.OSVersion.Platform;
-				// Platform values 4 and 6 are PlatformID.Unix and PlatformID.MacOSX. Value 128 is
-				// the Unix value reported by older Mono runtimes.
-				return p == 4 || p == 6 || p == 128;
+				PlatformID p = Environment.OSVersion.Platform;
+				// Value 128 is the Unix value reported by older Mono runtimes.
+				return p == PlatformID.Unix || p == PlatformID.MacOSX || (int)p == 128;
 			}
 		}
 
@@ -418,7 +417,7 @@ namespace Briraria.Orthometric
 
 			// Prefers the single combined file, such as "g2012bu0". If it is absent, it loads the
 			// numbered set 1 to count instead.
-			Action<string, string, int> important2 = (string single, string b, int count) =>
+			Action<string, string, int> addSingleOrSet = (string single, string b, int count) =>
 		{
 			if (File.Exists(dirName + single + suffix))
 			{
@@ -435,8 +434,8 @@ namespace Briraria.Orthometric
 			// ends in the exception below.
 			if (szModel == "GEOID12B / NAVD88 (NAD83 2011/PA11/MA11)")
 			{
-				important2("g2012bu0", "g2012bu", 8);
-				important2("g2012ba0", "g2012ba", 4);
+				addSingleOrSet("g2012bu0", "g2012bu", 8);
+				addSingleOrSet("g2012ba0", "g2012ba", 4);
 				add("g2012bh0");
 				add("g2012bg0");
 				add("g2012bs0");
@@ -476,8 +475,8 @@ namespace Briraria.Orthometric
 			}
 			else if (szModel == "GEOID18 / NAVD88 (NAD83 2011)")
 			{
-				important2("g2018p0", "g2018p", 8);
-				important2("g2018u0", "g2018u", 4);
+				addSingleOrSet("g2018p0", "g2018p", 8);
+				addSingleOrSet("g2018u0", "g2018u", 4);
 			}
 			else if (szModel == "IceGeoid2011 / ISH2004 (ISN93)")
 			{

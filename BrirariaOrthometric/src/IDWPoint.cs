@@ -1,7 +1,7 @@
 namespace Briraria.Orthometric
 {
 	/// <summary>
-	/// A grid node's position and value, weighted by IDWInterop.
+	/// A grid node's position and value, weighted by IDWInterpolate.
 	/// </summary>
 	public class IDWPoint
 	{

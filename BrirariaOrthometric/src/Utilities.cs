@@ -403,7 +403,7 @@ namespace Briraria.Orthometric
 		/// Inverse-distance weighting with power 1. Distances are floored at 1 mm so a point on a
 		/// sample cannot divide by zero. An empty array gives 0/0, which is NaN.
 		/// </summary>
-		public static double IDWInterop(double latdd, double londd, IDWPoint[] points)
+		public static double IDWInterpolate(double latdd, double londd, IDWPoint[] points)
 		{
 			var denominator = 0.0;   //double denominator
 			var y = 0.0;
@@ -460,13 +460,13 @@ namespace Briraria.Orthometric
 			if( X < 0.0){
 				a = YY[0] + (X-2.0)*(YY[1]-YY[0]-RR[1]/6.0);
 			}else if (X >= nn){
-				a = YY[nn-1] + (X-(double)nn-1.0)*(YY[nn-1]-YY[nn-2]
+				a = YY[nn-1] + (X-nn-1.0)*(YY[nn-1]-YY[nn-2]
 					+ RR[nn-2]/6.0);
 			}else{
 				// For X between 0 and 1, m is 0 and YY[m-1] is out of range, so callers keep X at
 				// or above 1.
 				m = (int)X;
-				double xx = X - (double)m;
+				double xx = X - m;
 
 				a=YY[m-1]+xx*(YY[m]-YY[m-1]-RR[m-1]/3.0-RR[m]/6.0
 					+xx*(RR[m-1]/2.0+xx*(RR[m]-RR[m-1])/6.0));
@@ -486,11 +486,11 @@ namespace Briraria.Orthometric
 			double lonMin= header.LonMin;
 			double latDelta = header.LatDelta;
 			double lonDelta = header.LonDelta;
-			int Nlat = header.LatNum;
-			int Elon = header.LonNum;
+			int latRowNum = header.LatNum;
+			int lonColNum = header.LonNum;
 			int ikind = header.IKind;
-			double maxLat = latMin + latDelta * (Nlat-1);
-			double maxLon = lonMin + lonDelta * (Elon-1);
+			double maxLat = latMin + latDelta * (latRowNum-1);
+			double maxLon = lonMin + lonDelta * (lonColNum-1);
 			double[] YY = new double[4];
 			double[] RR = new double[4];
 			double[] QQ = new double[4];
@@ -507,7 +507,7 @@ namespace Briraria.Orthometric
 							"  ikind       = {6}\r\n" +
 							"  latMax      = {7}\r\n" +
 							"  lonMax      = {8}",
-							latMin, lonMin, latDelta, lonDelta, Nlat, Elon, ikind, maxLat, maxLon);
+							latMin, lonMin, latDelta, lonDelta, latRowNum, lonColNum, ikind, maxLat, maxLon);
 
 			double rowCounter = (latdd - latMin) / latDelta;
 			double colCounter = (londd - lonMin) / lonDelta;
@@ -545,7 +545,7 @@ namespace Briraria.Orthometric
 				  long index = irown + i;
 				  // Rows are contiguous in the file, so the four nodes of a row are read with one
 				  // seek starting at column icoln-1.
-				  long recordNdx = 44 + 4 * ( (index) * Elon +  (icoln - 1));
+				  long recordNdx = 44 + 4 * ( (index) * lonColNum +  (icoln - 1));
 
 					//read the four node values one at a time
 					using (BinaryReader r = file.GetBinaryReader((int)recordNdx, SeekOrigin.Begin)){
@@ -613,11 +613,11 @@ namespace Briraria.Orthometric
 			double lonMin = header.LonMin;
 			double latDelta = header.LatDelta;
 			double lonDelta = header.LonDelta;
-			int Nlat = header.LatNum;
-			int Elon = header.LonNum;
+			int latRowNum = header.LatNum;
+			int lonColNum = header.LonNum;
 			int ikind = header.IKind;
-			double maxLat = latMin + latDelta * ( Nlat - 1 );
-            double maxLon = lonMin + lonDelta * ( Elon - 1 );
+			double maxLat = latMin + latDelta * ( latRowNum - 1 );
+            double maxLon = lonMin + lonDelta * ( lonColNum - 1 );
 
 			Debug.Write(" In function spline4:\r\n" +
 							"  latMin      = {0}\r\n" +
@@ -629,7 +629,7 @@ namespace Briraria.Orthometric
 							"  ikind       = {6}\r\n" +
 							"  latMax      = {7}\r\n" +
 							"  lonMax      = {8}",
-							latMin, lonMin, latDelta, lonDelta, Nlat, Elon, ikind, maxLat, maxLon);
+							latMin, lonMin, latDelta, lonDelta, latRowNum, lonColNum, ikind, maxLat, maxLon);
 
 			double rowCounter = (latdd - latMin) / latDelta;
 			double colCounter = (londd - lonMin) / lonDelta;
@@ -660,7 +660,7 @@ namespace Briraria.Orthometric
 
 			for (int row = 0; row < 6; row++){
 				  long index = irown + row - 2;
-				  long recordNdx = 44 + 4 * ((index) * Elon +  (icoln - 2));
+				  long recordNdx = 44 + 4 * ((index) * lonColNum +  (icoln - 2));
 
 					//read the six node values one at a time
 					using (BinaryReader r = file.GetBinaryReader((int)recordNdx, SeekOrigin.Begin)){
